@@ -1,0 +1,9 @@
+namespace privalia
+{
+    /// <summary>
+    /// Marker component with no behaviour of its own.
+    /// </summary>
+    public class CFinger : Component
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace privalia {
+    /// <summary>
+    /// Marker component with no behaviour of its own.
+    /// </summary>
+    public class CRookAttack : Component
+    {
+    }
+}

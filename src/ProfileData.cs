@@ -1,0 +1,8 @@
+using System;
+
+namespace privalia {
+	[Serializable]
+	public class ProfileData : DataFormat {
+		public string name;
+	}
+}
