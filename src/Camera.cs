@@ -1,6 +1,7 @@
 using System;
 using SFML.Window;
 using SFML.System;
+using SFML.Graphics;
 
 // Defines orientation.
 namespace privalia

@@ -141,7 +141,7 @@ namespace privalia
         {
             Vector2f selPos = new Vector2f(20, LINEHEIGHT);
 
-            int w = Globals.screenManager.App.Size.X;
+            int w = (int)Globals.screenManager.App.Size.X;
 
             for (int i = 0; i < messages.Count; i++)
             {

@@ -431,7 +431,7 @@ namespace privalia
 
             GL.GetFloat(GetPName.ModelviewMatrix, out PROJECTION);
             GL.GetFloat(GetPName.ProjectionMatrix, out MODELVIEW);
-            GL.GetFloat(GetPName.Viewport, ref VIEWPORT);
+            GL.GetFloat(GetPName.Viewport, out VIEWPORT);
 
             Vector4 ProjectedPos = Vector4.Transform(ObjectPos, PROJECTION);
             Vector4 ScreenPos = Vector4.Transform(ProjectedPos, MODELVIEW);

@@ -99,7 +99,7 @@ namespace privalia
 						// A tile that is passable but holds any liquid still blocks the fit, so a
 						// free tile is one that is walkable and dry.
 						if (!Globals.universescape.GetDungeon.GetTiles[x + tilePattern[i].X, y + tilePattern[i].Y].GetPassable || 
-						    Globals.universescape.GetDungeon.GetTiles[x + tilePattern[i].X, y + tilePattern[i].Y].GetLiquid != DungeonTile.TileLiquid.none)
+						    Globals.universescape.GetDungeon.GetTiles[x + tilePattern[i].X, y + tilePattern[i].Y].GetLiquid != Liquid.none)
 						{
 							fits = false;
 							break;

@@ -92,7 +92,7 @@ namespace privalia
             float p4y = y2 - h2 / 2.0f;
             float p4z = position.Z;
 
-            float[] tex = DrawManager.GetTexCoord(Cardinal.north, sprite);
+            float[] tex = DrawManager.GetTexCoord(Cardinal.north, sprite, 0);
             // Five floats per corner, position then the matching texture pair, so each visible
             // cloud adds 20 floats.
             float[] coords =

@@ -101,6 +101,7 @@ public enum TextAlign {
 
 public enum ButtonAction {
 	button0,
+	mouseleftclick = button0,
 	button1
 };
 

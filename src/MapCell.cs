@@ -30,7 +30,7 @@ namespace privalia
         {
             get
             {
-                if (cellType == CellType.passable || cellType == CellType.wall)
+                if (cellType == CellType.exterior || cellType == CellType.wall)
                 {
                     return true;
                 }

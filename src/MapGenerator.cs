@@ -504,7 +504,7 @@ namespace privalia {
                     if (basemap[i,j].liquid == target) {
                         int adjacentMultipleCount = 0;
                         for (int m = 0; m < 4; m++) {
-                            Vector2i surroundingTile = Helpers.GetSurroundingCross(m);
+                            Vector2i surroundingTile = PathFinder.GetSurroundingCross(m);
                             int offsetX = surroundingTile.X;
                             int offsetY = surroundingTile.Y;
                             if (this.IsCellValid(i + offsetX, j + offsetY, basemap) && this.IsCellValid(i, j, basemap)) {

@@ -109,7 +109,7 @@ namespace privalia
         /// </summary>
         /// <param name="index"></param>
         /// <returns></returns>
-        static Vector2i GetSurroundingCross(int index)
+        public static Vector2i GetSurroundingCross(int index)
         {
             switch (index)
             {
