@@ -27,10 +27,13 @@ namespace privalia
 			GL.GenTextures(1, out texture);
 			GL.BindTexture(TextureTarget.Texture2D, texture);
 
-			Glu.Build2DMipmap(TextureTarget.Texture2D,
-				(int)PixelInternalFormat.Rgba,
+			// Level 0 only: the filters below use no mipmaps, and OpenTK's Glu entry points resolve
+			// to GL stubs under Mesa, so Glu.Build2DMipmap uploads nothing there.
+			GL.TexImage2D(TextureTarget.Texture2D, 0,
+				PixelInternalFormat.Rgba,
 				(int)image.Size.X,
 				(int)image.Size.Y,
+				0,
 				PixelFormat.Rgba,
 				PixelType.UnsignedByte,
 				image.Pixels);
