@@ -284,7 +284,8 @@ namespace privalia {
 		static void UpdateTextEvent(object sender, TextEventArgs e) {
 			for (int i = 0; i < e.Unicode.Length; ++i) {
 				char temp = e.Unicode[i];
-				if (!charIsValid(temp)) {
+				// Control characters (Backspace and Delete arrive as text too) are edits, not text.
+				if (!charIsValid(temp) || char.IsControl(temp)) {
 					return;
 				}
 			}

@@ -44,13 +44,6 @@ namespace privalia
 
             filterText = new Text("filter:", TextManager.GetFont(Fonts.Default), 19);
             filterText.Position = filterBox.Position + new Vector2f(-60,0);
-
-            buttonText = new Text[buttons.Length];
-            for (int i = 0; i < buttons.Length; i++)
-            {
-                buttonText[i] = new Text(buttons[i].name, TextManager.GetFont(Fonts.Default), 19);
-                buttonText[i].Position = new Vector2f(buttons[i].PositionX, buttons[i].PositionY);
-            }
         }
 
         private void PositionButtons()
@@ -58,10 +51,13 @@ namespace privalia
             int startx = 120;
             int x = startx;
             int y = START_Y;
+            buttonText = new Text[buttons.Length];
 
             for (int i = 0; i < buttons.Length; i++)
             {
                 buttons[i].SetPosition(x, y);
+                buttonText[i] = new Text(buttons[i].label, TextManager.GetFont(Fonts.Default), 19);
+                buttonText[i].Position = new Vector2f(x, y);
 
                 // A column wraps once the next y would pass the screen height less one button: at
                 // a height of 720 the rows run from y 60 to 684, 27 per column, before x moves 200

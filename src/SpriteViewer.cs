@@ -71,8 +71,6 @@ namespace privalia {
 			buttonText = new Text[buttons.Length];
 			for (int i = 0; i < buttons.Length; ++i) {
 				buttonText[i] = new Text(buttons[i].name, TextManager.GetFont(Fonts.Default), 19);
-				// Label positions are fixed here, so ScrollScreen moves the buttons but not these
-				// labels.
 				buttonText[i].Position = new Vector2f((float) buttons[i].PositionX, buttons[i].PositionY);
 			}
 		}
@@ -114,6 +112,7 @@ namespace privalia {
 		void ScrollScreen(int delta) {
 			for (int i = 0; i < buttons.Length; ++i) {
 				buttons[i].SetPosition(buttons[i].PositionX, buttons[i].PositionY + delta);
+				buttonText[i].Position = new Vector2f(buttons[i].PositionX, buttons[i].PositionY);
 			}
 		}
 

@@ -298,11 +298,23 @@ public bool allowCarriageReturn;
 	
 	public void Draw(int elapsedTime, Vector2f offset, float transition)
 	{
-		Helpers.fadeColor(textColor, transition);
+		Color color = Helpers.fadeColor(textColor, transition);
+		string printstring = finalString;
 		if(maxWidth > 0) 
 		{
-			TextManager.StringWrap(finalString, maxWidth, fontName, fontSize);	
+			printstring = TextManager.StringWrap(finalString, maxWidth, fontName, fontSize);	
 		}
+		Text text = new Text(printstring, TextManager.GetFont(fontName), (uint)fontSize);
+		text.Color = color;
+		text.Position = position + offset;
+		DrawManager.Draw(text);
+
+		// The cursor shows in the first half of each blink, or always while drawCursor is set.
+		if(!drawCursor && cursorBlinkTime < CURSORBLINKMAX / 2) return;
+		Text cursor = new Text("|", TextManager.GetFont(fontName), (uint)fontSize);
+		cursor.Color = color;
+		cursor.Position = text.FindCharacterPos((uint)Math.Min(cursorIndex, printstring.Length));
+		DrawManager.Draw(cursor);
 	}
 }
 }

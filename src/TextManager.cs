@@ -203,7 +203,6 @@ namespace privalia
         public static int GetCharacterPosition(string str, Vector2f pos, Vector2f target, Fonts fontname, float fontsize)
         {
             Text text = new Text(str, GetFont(fontname), (uint)fontsize);
-            text.Position = pos;
             return GetCharacterPosition(text, pos, target);
         }
 
@@ -219,8 +218,8 @@ namespace privalia
             int index = -1;
             for (int i = 0; i < str.Length; i++)
             {
-                // FindCharacterPos is local to the text, so strPos is added to get screen space.
-                // The Text's own Position is not used here.
+                // FindCharacterPos includes the Text's own Position, which callers leave at zero,
+                // so strPos is added to get screen space.
                 Vector2f charPos = text.FindCharacterPos((uint)i) + strPos;
                 float distance = Helpers.GetDistanceSquared((int)targetPos.X, (int)targetPos.Y, (int)charPos.X, (int)charPos.Y);
                 // Strict less-than means that on a tie the earlier character wins.
