@@ -90,9 +90,9 @@ namespace privalia
 
                 for (int i = 0; i < randomPos.Length; i++)
                 {
-                    // Offsets are taken from the item entity's own grid position, two and three
-                    // tiles out in each cardinal direction.
-                    Vector2i pos = ent.GetGridPosition;
+                    // Offsets are taken from the player's grid position, two and three tiles out
+                    // in each cardinal direction; fingers never follow the player themselves.
+                    Vector2i pos = Globals.universescape.GetEntities[0].GetGridPosition;
                     pos.X = pos.X + randomPos[i].X;
                     pos.Y = pos.Y + randomPos[i].Y;
                     if (DungeonHelpers.IsCellValid(pos.X, pos.Y))

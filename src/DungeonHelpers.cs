@@ -44,7 +44,7 @@ namespace privalia
 				}
 
 				if (result.Length > 0) {
-					return result[Helpers.RandInt(0, result.Length - 1)];
+					return result[Helpers.RandInt(0, result.Length)];
 				}
 			}
 			// Reached only when not even one dry passable inner tile exists, and the caller then

@@ -199,6 +199,7 @@ namespace privalia
             string[] everythingAfterFind = filter.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
             buttons = GenerateButtons(everythingAfterFind);
+            selectedIndex = hoverIndex = -1;
             PositionButtons();
 
         }

@@ -216,7 +216,8 @@ namespace privalia
             if (string.IsNullOrEmpty(str)) { return -1; }
             float closestDistance = int.MaxValue;
             int index = -1;
-            for (int i = 0; i < str.Length; i++)
+            // The index may equal the length: the place after the last character.
+            for (int i = 0; i <= str.Length; i++)
             {
                 // FindCharacterPos includes the Text's own Position, which callers leave at zero,
                 // so strPos is added to get screen space.
