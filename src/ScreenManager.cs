@@ -346,6 +346,8 @@ namespace privalia
         public void Update(int elapsedTime)
         {
             ((Window)App).DispatchEvents();
+            // A window that its events closed (F10, the close button) has no GL context to draw.
+            if (!App.IsOpen) return;
             InputManager.Update(elapsedTime, this);
             // elapsedTime is in milliseconds and worldTimer in seconds; a 16 ms frame adds 0.016.
             Globals.worldTimer += (float)elapsedTime * 0.001f;

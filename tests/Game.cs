@@ -21,7 +21,11 @@ namespace privalia.Tests
     public class GameCollection : ICollectionFixture<Game> { }
 
     /// <summary> An empty screen to stand under the screens a test drives. </summary>
-    public class Blank : Screen { }
+    public class Blank : Screen
+    {
+        public bool DrawnClosed;
+        public override void Draw3D(int elapsedTime) { DrawnClosed |= !Globals.screenManager.App.IsOpen; }
+    }
 
     /// <summary> Counts the turns of the entity it is given to. </summary>
     public class Probe : Component

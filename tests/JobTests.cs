@@ -236,11 +236,13 @@ namespace privalia.Tests
             Assert.NotSame(u, Globals.universescape);
             Second(new[] { "-width", "640", "-height", "480", "-fullscreen", "0" }, sm =>
             {
-                sm.AddScreen(new Blank());
-                X("windowfocus " + Out("search --name ^Teltavel.Engine$"));
+                var blank = new Blank();
+                sm.AddScreen(blank);
+                X("windowfocus " + Out("search --name .Engine$"));
                 X("key F10");
                 for (int i = 0; i < 50 && sm.App.IsOpen; i++) sm.Update(16);
                 Assert.False(sm.App.IsOpen);
+                Assert.False(blank.DrawnClosed);
             });
             Assert.True(SM.App.IsOpen);
         }
