@@ -15,6 +15,12 @@ namespace SFML.Graphics
 
         protected abstract void Destroy(IntPtr handle);
 
+        /// <summary>
+        /// The game makes throwaway texts and shapes every frame without disposing them, so the
+        /// native object is also freed when the collector finds the wrapper unreachable.
+        /// </summary>
+        ~Drawable() { Dispose(); }
+
         public void Dispose()
         {
             if (CPointer != IntPtr.Zero)
@@ -22,6 +28,7 @@ namespace SFML.Graphics
                 Destroy(CPointer);
                 CPointer = IntPtr.Zero;
             }
+            GC.SuppressFinalize(this);
         }
     }
 }
