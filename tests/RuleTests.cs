@@ -172,7 +172,7 @@ namespace privalia.Tests
         [Fact]
         public void FontsTxtReplacesAFontByKeyAndSkipsFontsThatFailToLoad()
         {
-            string mod = Mod("fonts.txt", "Default DejaVuSansCondensed-Bold.ttf\nextra nosuch.ttf\n", "fonts/DejaVuSansCondensed-Bold.ttf", null);
+            string mod = Mod("fonts.txt", "Default LiberationSansNarrow-Bold.ttf\nextra nosuch.ttf\n", "fonts/LiberationSansNarrow-Bold.ttf", null);
             Func<float> width = () => TextManager.GetStringWidth("Privalia", Fonts.Default, 30);
             float plain = width();
             try
