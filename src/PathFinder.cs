@@ -135,11 +135,9 @@ namespace privalia
             float bestDist = float.MaxValue;
             output = new Vector2i();
             bool found = false;
-            // The upper bound is exclusive, so the square is not symmetric: offsets run from
-            // -checkDist to checkDist-1.
-            for (int addX = -checkDist; addX < checkDist; addX++)
+            for (int addX = -checkDist; addX <= checkDist; addX++)
             {
-                for (int addY = -checkDist; addY < checkDist; addY++)
+                for (int addY = -checkDist; addY <= checkDist; addY++)
                 {
                     // Do the boundary check:
                     int curX = tileX + addX, curY = tileY + addY;
@@ -269,12 +267,10 @@ namespace privalia
             if (Math.Abs(dirX) > Math.Abs(dirY))
             {
                 // Steps along the longer axis one tile at a time, rounding the other axis. From
-                // (0,0) to (4,2), it tests (1,1), (2,1), (3,2) and (4,2).
+                // (0,0) to (4,2), it tests (1,0), (2,1) and (3,2).
                 firstStepX = dirX / Math.Abs(dirX);
                 firstStepY = dirY / Math.Abs(dirX);
-                // Because of the <= bound, the end tile is tested too, even though it is described
-                // as excluded.
-                for (int i = 1; i <= Math.Abs(dirX); i++)
+                for (int i = 1; i < Math.Abs(dirX); i++)
                 {
                     curTest.X = startX + (int)Math.Round(i * firstStepX, 0);
                     curTest.Y = startY + (int)Math.Round(i * firstStepY, 0);
@@ -290,7 +286,7 @@ namespace privalia
                 // returns true.
                 firstStepX = dirX / Math.Abs(dirY);
                 firstStepY = dirY / Math.Abs(dirY);
-                for (int i = 1; i <= Math.Abs(dirY); i++)
+                for (int i = 1; i < Math.Abs(dirY); i++)
                 {
                     curTest.X = startX + (int)Math.Round(i * firstStepX, 0);
                     curTest.Y = startY + (int)Math.Round(i * firstStepY, 0);

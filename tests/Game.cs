@@ -239,6 +239,7 @@ namespace privalia.Tests
         {
             var probe = new Probe();
             var e = new Entity(new Vector3f());
+            e.SetSprite("actor");
             e.GetComponents.Add(probe);
             Globals.universescape.GetEntities.Add(e);
             return probe;

@@ -83,9 +83,10 @@ namespace privalia.Tests
         [InlineData(1, 3, 1, 1, true)]
         [InlineData(1, 2, 5, 2, false)]
         [InlineData(1, 1, 5, 3, false)]
-        [InlineData(1, 1, 0, 1, false)]
+        [InlineData(1, 1, 0, 1, true)]
+        [InlineData(3, 3, 3, 2, true)]
         [InlineData(1, 1, -1, 1, false)]
-        public void PathClearTestsEveryTileOnTheLineUpToTheEnd(int x0, int y0, int x1, int y1, bool clear)
+        public void PathClearTestsEveryTileOnTheLineShortOfTheEnd(int x0, int y0, int x1, int y1, bool clear)
         {
             Level();
             Paint("#######", "#.....#", "#..#..#", "#.....#");
