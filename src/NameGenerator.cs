@@ -63,11 +63,12 @@ public class NameGenerator
 			nameList.Add(name);
 			fileContents = fileContents.Remove(0, index+1);
 			index2 = fileContents.IndexOf("}", StringComparison.CurrentCultureIgnoreCase);
-			// A missing "}" stops parsing, but the category name has already been added while its
-			// entries have not. The name and bank lists then differ in length.
+			// A missing "}" stops parsing and drops the category name that was just added, so the
+			// name and bank lists keep the same length.
 			if(index2 < 0)
 			{
 				Helpers.WriteLog("Error: content/data/names.txt has a missing end bracket.");
+				nameList.RemoveAt(nameList.Count - 1);
 				process = false;	
 			}
 			else

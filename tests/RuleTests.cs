@@ -150,6 +150,19 @@ namespace privalia.Tests
         }
 
         [Fact]
+        public void NameGeneratorDropsALastCategoryWithoutItsEndBracket()
+        {
+            File.WriteAllText("base/names.txt", "person { Ada }\nanimal { owl\n");
+            try
+            {
+                var names = new NameGenerator();
+                Assert.Equal("Ada", names.GetName("person"));
+                Assert.Equal("ERROR", names.GetName("animal"));
+            }
+            finally { File.Delete("base/names.txt"); }
+        }
+
+        [Fact]
         public void TexturesTxtAddsAndOverridesSpritesAndSkipsBadLines()
         {
             string mod = Mod("textures.txt", "// mod sprites\nstairs other sheet 8 8 16 16\nnewsprite sheet01 1 2 3 4\nbroken sheet01 1 2 3\nlost nosuchfile 1 2 3 4\n",
