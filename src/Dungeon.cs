@@ -89,9 +89,10 @@ namespace privalia
 					++chunkCount;
 			}
 
-			// Pointers are taken from this array without a fixed handle, so it must stay put until
-			// DrawArrays reads it.
-			PackVertexInfo(vertexArray.ToArray());
+			// The array is pinned, so the pointers taken from it stay valid until DrawArrays reads it.
+			float[] cube = vertexArray.ToArray();
+			GCHandle pinnedCube = GCHandle.Alloc(cube, GCHandleType.Pinned);
+			PackVertexInfo(cube);
 			GL.Clear(ClearBufferMask.DepthBufferBit);
 			GL.MatrixMode(MatrixMode.Modelview);
 			GL.LoadIdentity();
@@ -102,6 +103,7 @@ namespace privalia
 			GL.BindTexture(TextureTarget.Texture2D, texture);
 			chunkCount *= 4; //4 vertices per quad
 			GL.DrawArrays(BeginMode.Quads, 0, chunkCount);
+			pinnedCube.Free();
 		}
 	}
 }
