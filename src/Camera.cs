@@ -110,10 +110,9 @@ namespace privalia
                     confirmedMaxY = curPosition.Y;
             }
             centerPoint = new Vector2i();
-            // This is half the extent, not the midpoint, so it only matches the map center when
-            // the bounds start at 0. For X in 0..1000, the center is 500, which is then negated.
-            centerPoint.X = (int)((confirmedMaxX - confirmedMinX) / 2);
-            centerPoint.Y = (int)((confirmedMaxY - confirmedMinY) / 2);
+            // The midpoint of the bounds. For X in 0..1000, the center is 500, which is then negated.
+            centerPoint.X = (int)((confirmedMaxX + confirmedMinX) / 2);
+            centerPoint.Y = (int)((confirmedMaxY + confirmedMinY) / 2);
             // The negation places the camera at the negative of the half extent; the world appears
             // to be drawn with the opposite sign.
             centerPoint.X = -centerPoint.X;

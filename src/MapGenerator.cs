@@ -330,9 +330,9 @@ namespace privalia {
 
             // Assign room IDs.
             int a;
-            // The loop index only bounds the passes; work always starts from element 0 because
-            // processed cells are removed from the list.
-            for (a = 0; a < cellsWithoutRooms.Count; a++) {
+            // Work always starts from element 0 because processed cells are removed from the
+            // list, so the loop runs until the list is empty.
+            for (a = 0; cellsWithoutRooms.Count > 0; a++) {
                 if (cellsWithoutRooms.Count <= 0) {
                     return;
                 }
@@ -396,6 +396,7 @@ namespace privalia {
                         if (foundRoomCount > 2 || foundRoomCount < 2) {
                             // Not valid doorway, remove this from the list and continue
                             possibleDoorways.RemoveAt(roll);
+                            n--;
                             continue;
                         }
                         // If we're here, then this is a valid doorway! Make a door and finish
@@ -625,9 +626,8 @@ namespace privalia {
             // chosen.
             for (p = 0; p < 64; p++) {
                 var emptyCell = this.FindCellWithNoID(mapCells);
-                // A default Point also equals a real hit at 0, 0, but 0, 0 never changes from
-                // exterior, since border cells keep their value.
-                if (emptyCell.IsEmpty) {
+                // -1, -1 means none found; a real hit at 0, 0 is still labelled.
+                if (emptyCell.X < 0) {
                     break;
                 }
                 this.FloodFill(mapCells, emptyCell.X, emptyCell.Y, currCaveID);
@@ -704,7 +704,7 @@ namespace privalia {
                     }
                 }
             }
-            return new System.Drawing.Point();
+            return new System.Drawing.Point(-1, -1);
         }
 
         private void FloodFill(MapCell[,] basemap, int x, int y, int caveID) {
