@@ -22,7 +22,7 @@ public class DeathScreen : Screen {
 		maintitle.Position = new Vector2f(center.X, center.Y);
 		anykey = new Text("press Enter to restart",TextManager.GetFont(Fonts.Default),30);
 		anykey.Origin = new Vector2f(anykey.GetLocalBounds().Width/2,anykey.GetLocalBounds().Height/2);
-		anykey.Position = new Vector2f(center.X, center.Y+350);
+		anykey.Position = new Vector2f(center.X, center.Y+300);
     anykey.Color = new Color(160,160,160);
     base.Initialize();
   }

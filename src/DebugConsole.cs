@@ -69,11 +69,11 @@ namespace privalia
         private void ScrollAbsolute(bool bottom)
         {
             float destY, delta;
+            if (messages.Count <= 0) return;
             if (bottom)
             {
                 // This pins the last line 70 px above the bottom of the window.
                 destY = Globals.optionsData.videoHeight - 70;
-                // Indexes element 0 or the last element, so an empty list throws.
                 delta = destY - messages[messages.Count - 1].Position.Y;
             }
             else

@@ -176,10 +176,11 @@ namespace privalia
             // rebuild src, provided there was at least X data + one token of src
             for (int i = 0; i < 4; i++)
             {
+                rawValue = rawValue.TrimEnd(' ', '\t');
                 int index = rawValue.LastIndexOfAny(new char[] { ' ', '\t' });
                 rawValue = rawValue.Remove(index);
             }
-            path = rawValue;
+            path = rawValue.TrimEnd(' ', '\t');
 
             return true;
         }

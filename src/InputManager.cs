@@ -30,9 +30,9 @@ namespace privalia {
 
 		/// <summary>
 		/// Compared against mouseLeftClickTimer, which accumulates the elapsedTime passed to
-		/// Update.
+		/// Update, in milliseconds.
 		/// </summary>
-		private const float MOUSECLICKTOLERANCE = 0.3f;
+		private const float MOUSECLICKTOLERANCE = 300f;
 		/// <summary>
 		/// Key codes at or above this are never polled, so PressKey and HoldKey only work for keys
 		/// below it.
@@ -224,9 +224,10 @@ namespace privalia {
 
 		/// <summary>
 		/// The axis arrays are indexed by the SFML joystick id, so an id at or beyond MAXJOYSTICKS
-		/// throws.
+		/// is ignored.
 		/// </summary>
 		static void UpdateJoyMoved(object sender, JoystickMoveEventArgs e) {
+			if (e.JoystickId >= MAXJOYSTICKS) return;
 			if (e.Axis == Joystick.Axis.X) {
 				if (Math.Abs(e.Position) > JOYSTICKDEADZONE) 
 					joyAxisStateX[e.JoystickId] = e.Position;
@@ -289,7 +290,7 @@ namespace privalia {
 					return;
 				}
 			}
-			textInput = e.Unicode;
+			textInput += e.Unicode;
 		}
 
 		/// <summary>

@@ -165,11 +165,9 @@ namespace privalia
                     Helpers.ContentPath(new[] { contentFolders[i] }, FILENAME));
 
                 string[] keys, values;
-                // A folder that fails to parse ends the whole load, leaving assetArray null while
-                // the dictionary holds the keys read so far, so GetString can then fail on the
-                // null array.
+                // A folder with no file, or one that fails to parse, is skipped.
                 if (!Helpers.GetKeyValues(fileContents, out keys, out values))
-                    return;
+                    continue;
                 int count = keys.Length;
                 for (int j = 0; j < count; j++)
                 {

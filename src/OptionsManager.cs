@@ -167,7 +167,7 @@ namespace privalia
 			OptionsData blankData = new OptionsData();
 			Type classType = blankData.GetType();
 			// GetFields with no flags lists the public fields, so every public field of
-			// OptionsData is written, including ones ReadConfigFile never reads back.
+			// OptionsData is written, and ReadConfigFile reads each back.
 			System.Reflection.FieldInfo[] fis = classType.GetFields();
 			string configOutput = string.Empty;
 			for (int i = 0; i < fis.Length; i++) {
@@ -204,9 +204,9 @@ namespace privalia
 			{
 				Helpers.WriteLog(string.Format("*** OptionsManager: Cannot find settings file: {0}", sysdir));
 				// A missing or empty file is replaced by writing the current Globals.optionsData,
-				// and the caller gets fresh defaults in both cases.
+				// and the caller gets those options back in both cases.
 				WriteConfigFile();
-				return new OptionsData();
+				return Globals.optionsData;
 			}
 			
 			string configLines = Helpers.GetFileContents(sysdir);
@@ -214,7 +214,7 @@ namespace privalia
 			{
 				Helpers.WriteLog(string.Format("*** OptionsManager: Settings file empty: {0}", sysdir));
 				WriteConfigFile();
-				return new OptionsData();
+				return Globals.optionsData;
 			}
 			
 			OptionsData result = new OptionsData();
@@ -237,6 +237,9 @@ namespace privalia
 			result.soundEnabled = GetBoolValue("soundenabled", lines, result.soundEnabled);
 			result.screenPosX = GetIntValue("screenposx", lines, result.screenPosX);
 			result.screenPosY  = GetIntValue("screenposy", lines, result.screenPosY);
+			result.framelimit = GetIntValue("framelimit", lines, result.framelimit);
+			result.playerCount = GetIntValue("playercount", lines, result.playerCount);
+			result.isNetbookMode = GetBoolValue("isnetbookmode", lines, result.isNetbookMode);
 			
 			Helpers.WriteLog("OptionsManager: done loading settings.");
 			

@@ -123,10 +123,16 @@ namespace privalia
                     }
                 }
 
+                // The options object is replaced with what the config reader returns, before the
+                // resolution checks below. A fresh install gets the desktop defaults above, which
+                // the reader writes to the new settings file.
+                Globals.optionsData = OptionsManager.ReadConfigFile();
+
                 //double check the VideoMode
                 VideoMode mode = new VideoMode((uint)Globals.optionsData.videoWidth, (uint)Globals.optionsData.videoHeight);
-                // An unsupported width/height pair falls back to 1024x768.
-                if (!mode.IsValid())
+                // An unsupported fullscreen width/height pair falls back to 1024x768; a window may
+                // take any size.
+                if (Globals.optionsData.fullscreen && !mode.IsValid())
                 {
                     Helpers.WriteLog("ScreenManager: invalid resolution. Defaulting to 1024x768.");
                     Globals.optionsData.videoWidth = 1024;
@@ -150,10 +156,6 @@ namespace privalia
                         }
                     }
                 }
-
-                // The options object is replaced with what the config reader returns. Only the
-                // command-line overrides below are applied after it.
-                Globals.optionsData = OptionsManager.ReadConfigFile();
 
                 // Override video options if given from command line.
                 int commandWidth, commandHeight, commandFullscreen, commandFramelimit, commandSoundEnabled, commandScreenPosX, commandScreenPosY = 0;
@@ -293,7 +295,7 @@ namespace privalia
         {
             // Walks from the top of the stack downward, calling ExitScreen.
             count = Math.Min(count, screens.Count);
-            for (int i = screens.Count - 1; i >= screens.Count - 1 - count; i--)
+            for (int i = screens.Count - 1; i >= screens.Count - count; i--)
             {
                 if (screens[i] != null)
                 {
@@ -354,7 +356,7 @@ namespace privalia
 
             // Input goes only to the top screen, only once its Transition has reached 1 and only
             // while the window has focus. Screens beneath still update but read no input.
-            if (screens[screens.Count - 1] != null && screens[screens.Count - 1].Transition >= 1 && focused)
+            if (screens.Count > 0 && screens[screens.Count - 1] != null && screens[screens.Count - 1].Transition >= 1 && focused)
             {
                 //do input only for top screen if transition has finished
                 screens[screens.Count - 1].UpdateInput(elapsedTime);

@@ -121,7 +121,7 @@ namespace privalia
 
         private void PlayItem(int index)
         {
-            if (index < 0)
+            if (index < 0 || index >= buttons.Length)
                 return;
             string soundname = buttons[index].name;
             AudioManager.PlaySound(soundname);

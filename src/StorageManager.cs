@@ -284,7 +284,7 @@ namespace privalia
             DateTime[] FileTime = new DateTime[fileNames.Length];
             for (int i = 0; i < fileNames.Length; i++)
             {
-                FileInfo info = new FileInfo(fileNames[i]);
+                FileInfo info = new FileInfo(Path.Combine(fileNames[i], PROFILEFILENAME));
                 FileTime[i] = info.LastWriteTime;
             }
 
@@ -441,8 +441,8 @@ namespace privalia
             try
             {
                 WebClient client = new WebClient();
-                client.DownloadStringAsync(downloadLink);
                 client.DownloadStringCompleted += new DownloadStringCompletedEventHandler(doneEvent);
+                client.DownloadStringAsync(downloadLink);
                 return true;
             }
             catch
@@ -557,6 +557,7 @@ namespace privalia
                 {
                     string msg = String.Format("Failed to create save folder: {0}", path);
                     Helpers.ErrorReport(msg);
+                    return false;
                 }
             }
 
@@ -614,7 +615,7 @@ namespace privalia
 
             try
             {
-                using (Stream stream = File.Open(path, FileMode.OpenOrCreate))
+                using (Stream stream = File.Open(path, FileMode.Create))
                 {
                     System.Runtime.Serialization.Formatters.Binary.BinaryFormatter binaryFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                     binaryFormatter.Serialize(stream, objectToSerialize);

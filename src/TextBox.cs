@@ -78,6 +78,7 @@ public bool allowCarriageReturn;
     public void SetFinalString(string name)
     {
         finalString = name;
+        cursorIndex = Helpers.Clamp(cursorIndex, 0, finalString.Length);
     }
 
     private bool IsNumber(string txt)
@@ -133,8 +134,7 @@ public bool allowCarriageReturn;
         if(cursorIndex <= 0) return;
         int length = finalString.Length;
         if (length <= 0) return;
-        // cursorIndex can exceed the length after SetFinalString shortens the text, and Remove
-        // would throw in that case.
+        // Remove would throw if cursorIndex ran past the text.
         if (cursorIndex-1 > finalString.Length) return;	
         try
         {

@@ -128,7 +128,7 @@ namespace privalia
 			
 			//draw title
 			SFML.System.Vector2f posTextTitle = posTextBox + new SFML.System.Vector2f(WIDTH / 2, 30);
-			string.Format(this.menuTitle);
+			DrawManager.Draw(TextManager.Make(this.menuTitle, Fonts.Default, 30, posTextTitle, TextAlign.centerCenter));
 			
 			//draw buttons
 			for (int i = 0; i < this.menuButtons.Length; i++) {

@@ -23,7 +23,7 @@ public class VictoryScreen : Screen {
 		maintitle.Position = new Vector2f(center.X, center.Y);
 		anykey = new Text("You escaped the dungeon, wizard. Press Enter.",TextManager.GetFont(Fonts.Default),30);
 		anykey.Origin = new Vector2f(anykey.GetLocalBounds().Width/2,anykey.GetLocalBounds().Height/2);
-		anykey.Position = new Vector2f(center.X, center.Y+350);
+		anykey.Position = new Vector2f(center.X, center.Y+300);
     anykey.Color = new Color(160,160,160);
     base.Initialize();
   }

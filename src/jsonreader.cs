@@ -98,7 +98,7 @@ namespace privalia
             {
                 JObject o2 = JObject.Parse(obj.ToString());
                 JToken somekey = o2.SelectToken(keyname);
-                return somekey;
+                if (somekey != null) return somekey;
             }
             return null;
         }

@@ -260,7 +260,6 @@ namespace privalia.Tests
                 sm.App.Dispose();
                 Globals.screenManager = SM;
                 Globals.optionsData = options;
-                InputManager.Initialize(SM.App);
                 SM.App.SetActive();
                 X("windowfocus " + Wid);
                 Pump(2);

@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Threading;
 using SFML.Graphics;
 using SFML.System;
+using SFML.Window;
 using Xunit;
 using static privalia.Tests.Game;
 
@@ -55,8 +56,11 @@ namespace privalia.Tests
         {
             string file = Path.Combine(Settings, "settings.txt");
             File.Delete(file);
-            Second(new[] { "-fullscreen", "0" }, sm => { });
-            Assert.Contains("videoWidth", File.ReadAllText(file));
+            // A fresh install opens at the desktop's size, as the settings file it writes says.
+            Second(new[] { "-fullscreen", "0" }, sm => Assert.Equal(VideoMode.DesktopMode.Width, sm.App.Size.X));
+            Assert.Contains("videoWidth          " + VideoMode.DesktopMode.Width, File.ReadAllText(file));
+            File.WriteAllText(file, "videowidth 5000\nvideoheight 4000\nfullscreen false\n");
+            Second(new string[0], sm => Assert.Equal(new uint[] { 1024, 768 }, new[] { sm.App.Size.X, sm.App.Size.Y }));
             File.WriteAllText(file, "videowidth 640\r\nVIDEOHEIGHT\t480\nfullscreen false\nscreenposx 30\n");
             Second(new string[0], sm =>
             {
@@ -180,6 +184,13 @@ namespace privalia.Tests
             Assert.True(p.GetHealth <= 0);
             Until(() => Top == "DeathScreen");
             Settle();
+            Second(new[] { "-width", "800", "-height", "600", "-fullscreen", "0" }, sm =>
+            {
+                var death = new DeathScreen();
+                sm.AddScreen(death);
+                var prompt = Field<Text>(death, "anykey").GetGlobalBounds();
+                Assert.True(prompt.Top + prompt.Height <= 600, "the restart prompt shows in an 800x600 window");
+            });
             Key("Return");
             Until(() => Top == "Universescape");
             Assert.NotSame(u, Globals.universescape);

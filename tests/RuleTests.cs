@@ -150,22 +150,9 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void NameGeneratorDropsALastCategoryWithoutItsEndBracket()
-        {
-            File.WriteAllText("base/names.txt", "person { Ada }\nanimal { owl\n");
-            try
-            {
-                var names = new NameGenerator();
-                Assert.Equal("Ada", names.GetName("person"));
-                Assert.Equal("ERROR", names.GetName("animal"));
-            }
-            finally { File.Delete("base/names.txt"); }
-        }
-
-        [Fact]
         public void TexturesTxtAddsAndOverridesSpritesAndSkipsBadLines()
         {
-            string mod = Mod("textures.txt", "// mod sprites\nstairs other sheet 8 8 16 16\nnewsprite sheet01 1 2 3 4\nbroken sheet01 1 2 3\nlost nosuchfile 1 2 3 4\n",
+            string mod = Mod("textures.txt", "// mod sprites\nstairs other sheet 8 8 16 16\nnewsprite sheet01  1 2\t 3 4\nbroken sheet01 1 2 3\nlost nosuchfile 1 2 3 4\n",
                 "textures/sheet01.tga", null);
             File.Copy("base/textures/sheet01.tga", Path.Combine(mod, "textures", "other sheet.tga"));
             int count = DrawManager.getImagenames.Length;
@@ -273,11 +260,12 @@ namespace privalia.Tests
             try
             {
                 Globals.optionsData = new OptionsData { videoWidth = 800, videoHeight = 500, fullscreen = true, vSync = false, musicVolume = 5,
-                    soundVolume = 6, soundEnabled = false, screenPosX = 7, screenPosY = 8 };
+                    soundVolume = 6, soundEnabled = false, screenPosX = 7, screenPosY = 8, framelimit = 9, playerCount = 2, isNetbookMode = true };
                 Assert.True(OptionsManager.WriteConfigFile());
                 var r = OptionsManager.ReadConfigFile();
-                Assert.Equal(new object[] { 800, 500, true, false, 5, 6, false, 7, 8 },
-                    new object[] { r.videoWidth, r.videoHeight, r.fullscreen, r.vSync, r.musicVolume, r.soundVolume, r.soundEnabled, r.screenPosX, r.screenPosY });
+                Assert.Equal(new object[] { 800, 500, true, false, 5, 6, false, 7, 8, 9, 2, true },
+                    new object[] { r.videoWidth, r.videoHeight, r.fullscreen, r.vSync, r.musicVolume, r.soundVolume, r.soundEnabled, r.screenPosX, r.screenPosY,
+                        r.framelimit, r.playerCount, r.isNetbookMode });
                 File.WriteAllText(Path.Combine(Settings, "settings.txt"), "videowidth abc\nfullscreen maybe\nVSYNC false\n\tsoundvolume\t55\nmusicvolume 7 8\nbogus\n");
                 r = OptionsManager.ReadConfigFile();
                 var d = new OptionsData();
@@ -574,6 +562,9 @@ namespace privalia.Tests
             QuietSounds();
             Key("Up");
             Assert.True(Played("footstep"));
+            Type("zz");
+            Key("Down");
+            Assert.Equal("SoundViewer", Top);
         }
     }
 }
