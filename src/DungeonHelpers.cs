@@ -173,7 +173,7 @@ namespace privalia
 					for (int i = 0; i < 8; i++) {
 						int surroundingX = fx + Helpers.surroundingEightway[i].X;
 						int surroundingY = fy + Helpers.surroundingEightway[i].Y;
-						if (surroundingX < 0 || surroundingX >= Globals.universescape.GetDungeon.GetTiles.GetLength(0) || surroundingY < 0 || surroundingY >= Globals.universescape.GetDungeon.GetTiles.GetLength(1))
+						if (!IsCellValid(surroundingX, surroundingY))
 							continue;
 						if (!Globals.universescape.GetDungeon.GetTiles[surroundingX, surroundingY].GetPassable)
 						{
