@@ -43,8 +43,8 @@ namespace privalia
         /// </summary>
         public void SetPosition(Vector2i tilePosition)
         {
-            position.X = tilePosition.X * 16;
-            position.Y = tilePosition.Y * 16;
+            position.X = tilePosition.X * Globals.TILESIZE;
+            position.Y = tilePosition.Y * Globals.TILESIZE;
         }
 
         public override void Update(int elapsedTime)
@@ -128,8 +128,8 @@ namespace privalia
                 bool hasClosestTile = PathFinder.GetClosestUnblockedTileToPosition((int)position.X, (int)position.Y, out closetPassableTile);
                 if (!hasClosestTile)
                     return false;
-                position.X = closetPassableTile.X * 16;
-                position.Y = closetPassableTile.Y * 16;
+                position.X = closetPassableTile.X * Globals.TILESIZE;
+                position.Y = closetPassableTile.Y * Globals.TILESIZE;
                 destTileX = closetPassableTile.X;
                 destTileY = closetPassableTile.Y;
             }
@@ -137,7 +137,7 @@ namespace privalia
             bool curTilePassable = PathFinder.tiles[GetGridPosition.X, GetGridPosition.Y].GetPassable;
 
             pathPoints.Clear();
-            finalPosition = new Vector2i(destTileX * 16, destTileY * 16);
+            finalPosition = new Vector2i(destTileX * Globals.TILESIZE, destTileY * Globals.TILESIZE);
             pathIndex = 0;
 
             // Already standing on the destination tile, the path is a single point so the update
@@ -210,8 +210,8 @@ namespace privalia
         float[] GetPositionOffset(int tileX, int tileY)
         {
             float[] _position = new float[3];
-            _position[0] = tileX * 16;
-            _position[1] = tileY * 16;
+            _position[0] = tileX * Globals.TILESIZE;
+            _position[1] = tileY * Globals.TILESIZE;
             return _position;
         }
 

@@ -29,16 +29,10 @@ namespace privalia {
 			if (!(obj is BreadCrumb)) {
 				return false;
 			}
-			if (((BreadCrumb) obj).posX == posX && ((BreadCrumb) obj).posY == posY) {
-				return true;
-			}
-			return false;
+			return ((BreadCrumb) obj).posX == posX && ((BreadCrumb) obj).posY == posY;
 		}
 		public bool Equals(BreadCrumb breadcrumb) {
-			if (breadcrumb.posX == posX && breadcrumb.posY == posY) {
-				return true;
-			}
-			return false;
+			return breadcrumb.posX == posX && breadcrumb.posY == posY;
 		}
 		public override int GetHashCode() {
 			// Equal positions give equal strings and so equal hashes, which matches Equals.

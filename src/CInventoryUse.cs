@@ -26,16 +26,16 @@ namespace privalia
             if (effect == "teleport")
             {
                 AudioManager.PlaySound("laser");
-                SFML.System.Vector2i[] randomPos = new Vector2i[3];
-                randomPos[0] = new Vector2i(-1, 0);
-                randomPos[1] = new Vector2i(0, 0);
-                randomPos[2] = new Vector2i(1, 0);
-                SFML.System.Vector2i[] freeTiles = DungeonHelpers.GetFreeTiles(randomPos);
+                SFML.System.Vector2i[] pattern = new Vector2i[3];
+                pattern[0] = new Vector2i(-1, 0);
+                pattern[1] = new Vector2i(0, 0);
+                pattern[2] = new Vector2i(1, 0);
+                SFML.System.Vector2i[] freeTiles = DungeonHelpers.GetFreeTiles(pattern);
 
                 // RandInt is given the array length as its upper bound, so an empty free-tile
                 // array leaves nothing to index.
                 int offs = Helpers.RandInt(0, freeTiles.Length);                
-                Vector2i pos = new Vector2i(freeTiles[offs].X, freeTiles[offs].Y);              // Move to some of the free tiles
+                Vector2i pos = freeTiles[offs];              // Move to some of the free tiles
 
                 // Entity [0] is the player; the player moves, not the item entity.
                 Globals.universescape.GetEntities[0].SetGridPosition(pos);
@@ -48,12 +48,12 @@ namespace privalia
 
                 // Radius in tiles around the player; bounds are clamped to the dungeon before the
                 // strict comparisons below.
-                int x = 6;
+                int radius = 6;
                 Vector2i location = Globals.universescape.GetEntities[0].GetGridPosition;
-                int min = Helpers.Clamp(location.X - x, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(0));
-                int max = Helpers.Clamp(location.X + x, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(0) - 1);
-                int miny = Helpers.Clamp(location.Y - x, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(1));
-                int maxy = Helpers.Clamp(location.Y + x, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(1) - 1);
+                int min = Helpers.Clamp(location.X - radius, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(0));
+                int max = Helpers.Clamp(location.X + radius, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(0) - 1);
+                int miny = Helpers.Clamp(location.Y - radius, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(1));
+                int maxy = Helpers.Clamp(location.Y + radius, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(1) - 1);
                 for (int i = 0; i < passableTiles.Length; i++)
                 {
                     // Comparisons are strict, so tiles exactly on min, max, miny or maxy are
@@ -78,23 +78,23 @@ namespace privalia
             else if (effect == "createwall")
             {
                 AudioManager.PlaySound("laser");
-                SFML.System.Vector2i[] randomPos = new Vector2i[8];
-                randomPos[0] = new Vector2i(0, -2);
-                randomPos[1] = new Vector2i(0, -3);
-                randomPos[2] = new Vector2i(-2, 0);
-                randomPos[3] = new Vector2i(-3, 0);
-                randomPos[4] = new Vector2i(2, 0);
-                randomPos[5] = new Vector2i(3, 0);
-                randomPos[6] = new Vector2i(0, 2);
-                randomPos[7] = new Vector2i(0, 3);
+                SFML.System.Vector2i[] offsets = new Vector2i[8];
+                offsets[0] = new Vector2i(0, -2);
+                offsets[1] = new Vector2i(0, -3);
+                offsets[2] = new Vector2i(-2, 0);
+                offsets[3] = new Vector2i(-3, 0);
+                offsets[4] = new Vector2i(2, 0);
+                offsets[5] = new Vector2i(3, 0);
+                offsets[6] = new Vector2i(0, 2);
+                offsets[7] = new Vector2i(0, 3);
 
-                for (int i = 0; i < randomPos.Length; i++)
+                for (int i = 0; i < offsets.Length; i++)
                 {
                     // Offsets are taken from the player's grid position, two and three tiles out
                     // in each cardinal direction; fingers never follow the player themselves.
                     Vector2i pos = Globals.universescape.GetEntities[0].GetGridPosition;
-                    pos.X = pos.X + randomPos[i].X;
-                    pos.Y = pos.Y + randomPos[i].Y;
+                    pos.X = pos.X + offsets[i].X;
+                    pos.Y = pos.Y + offsets[i].Y;
                     if (DungeonHelpers.IsCellValid(pos.X, pos.Y))
                     {
                         Globals.universescape.GetDungeon.GetTiles[pos.X, pos.Y].SetPassable(false);

@@ -16,27 +16,27 @@ namespace privalia {
 
             // Get all tiles up to four distance away
             List<Vector2i> potentialTiles = new List<Vector2i>();
-            Vector2i[] randomPos = new Vector2i[16];
-            randomPos[0] = new Vector2i(0, -1);
-            randomPos[1] = new Vector2i(0, -2);
-            randomPos[2] = new Vector2i(0, -3);
-            randomPos[3] = new Vector2i(0, -4);
-            randomPos[4] = new Vector2i(-1, 0);
-            randomPos[5] = new Vector2i(-2, 0);
-            randomPos[6] = new Vector2i(-3, 0);
-            randomPos[7] = new Vector2i(-4, 0);
-            randomPos[8] = new Vector2i(1, 0);
-            randomPos[9] = new Vector2i(2, 0);
-            randomPos[10] = new Vector2i(3, 0);
-            randomPos[11] = new Vector2i(4, 0);
-            randomPos[12] = new Vector2i(0, 1);
-            randomPos[13] = new Vector2i(0, 2);
-            randomPos[14] = new Vector2i(0, 3);
-            randomPos[15] = new Vector2i(0, 4);
-            for (int i = 0; i < randomPos.Length; i++)
+            Vector2i[] offsets = new Vector2i[16];
+            offsets[0] = new Vector2i(0, -1);
+            offsets[1] = new Vector2i(0, -2);
+            offsets[2] = new Vector2i(0, -3);
+            offsets[3] = new Vector2i(0, -4);
+            offsets[4] = new Vector2i(-1, 0);
+            offsets[5] = new Vector2i(-2, 0);
+            offsets[6] = new Vector2i(-3, 0);
+            offsets[7] = new Vector2i(-4, 0);
+            offsets[8] = new Vector2i(1, 0);
+            offsets[9] = new Vector2i(2, 0);
+            offsets[10] = new Vector2i(3, 0);
+            offsets[11] = new Vector2i(4, 0);
+            offsets[12] = new Vector2i(0, 1);
+            offsets[13] = new Vector2i(0, 2);
+            offsets[14] = new Vector2i(0, 3);
+            offsets[15] = new Vector2i(0, 4);
+            for (int i = 0; i < offsets.Length; i++)
             {
                 // Offsets are centred on the player, not on this entity.
-                Vector2i newPos = end + randomPos[i];
+                Vector2i newPos = end + offsets[i];
                 if (!DungeonHelpers.IsCellValid(newPos.X, newPos.Y))
                     continue;
                 if (Globals.universescape.GetDungeon.GetTiles[newPos.X, newPos.Y].GetPassable)
@@ -53,8 +53,7 @@ namespace privalia {
             {
                 // Cost runs from this entity to each candidate; sorting puts the cheapest
                 // candidate first.
-                int h = PathFinder.FindPathCost(ent.GetGridPosition.X, ent.GetGridPosition.Y, potentialTiles[i].X, potentialTiles[i].Y, true);
-                costs[i] = h;
+                costs[i] = PathFinder.FindPathCost(ent.GetGridPosition.X, ent.GetGridPosition.Y, potentialTiles[i].X, potentialTiles[i].Y, true);
             }
 
             Vector2i[] array = potentialTiles.ToArray();

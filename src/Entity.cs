@@ -95,7 +95,7 @@ namespace privalia
         {
             get
             {
-                Vector2i gridPosition = new Vector2i((int)(position.X / 16f), (int)(position.Y / 16f));
+                Vector2i gridPosition = new Vector2i((int)(position.X / Globals.TILESIZE), (int)(position.Y / Globals.TILESIZE));
                 return gridPosition;
             }
         }
@@ -104,8 +104,8 @@ namespace privalia
         /// </summary>
         public void SetGridPosition(Vector2i value)
         {
-            position.X = (int)((value.X + 0.5f) * 16f);
-            position.Y = (int)((value.Y + 0.5f) * 16f);
+            position.X = (int)((value.X + 0.5f) * Globals.TILESIZE);
+            position.Y = (int)((value.Y + 0.5f) * Globals.TILESIZE);
         }
 
         public void SetPositionZ(float value)

@@ -44,8 +44,7 @@ namespace privalia
 
             for (int i = 0; i < dataFiles.Length; i++)
             {
-                string file = dataFiles[i];
-                jsonreader reader = new jsonreader(file);
+                jsonreader reader = new jsonreader(dataFiles[i]);
                 this.templates_items.Add(reader.ParseEntity());
             }
         }

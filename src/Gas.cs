@@ -60,7 +60,7 @@ namespace privalia
         }
         public override bool Draw3D(List<float> vertexArray)
         {
-            if (Globals.universescape.GetDungeon.GetTiles[GetGridPosition.X, GetGridPosition.Y].GetDiscovered == false)
+            if (!Globals.universescape.GetDungeon.GetTiles[GetGridPosition.X, GetGridPosition.Y].GetDiscovered)
             {
                 return false;
             }

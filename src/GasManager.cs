@@ -35,13 +35,13 @@ namespace privalia
             List<Vector2i> candidatesPre = new List<Vector2i>();
             Vector2i[] allCandidates = DungeonHelpers.GetPassableTiles;
 
-            int size = MAX_SPREADRANGE;
+            int range = MAX_SPREADRANGE;
             // Bounds are clamped to the grid and compared strictly, so with the source at X 20
             // only tiles with X 6 to 34 pass.
-            int startX = Helpers.Clamp(GetGridPosition.X - size,1,Globals.universescape.GetDungeon.GetTiles.GetLength(0));
-            int endX = Helpers.Clamp(GetGridPosition.X + size, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(0)-1);
-            int startY = Helpers.Clamp(GetGridPosition.Y - size, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(1));
-            int endY = Helpers.Clamp(GetGridPosition.Y + size, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(1)-1);
+            int startX = Helpers.Clamp(GetGridPosition.X - range,1,Globals.universescape.GetDungeon.GetTiles.GetLength(0));
+            int endX = Helpers.Clamp(GetGridPosition.X + range, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(0)-1);
+            int startY = Helpers.Clamp(GetGridPosition.Y - range, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(1));
+            int endY = Helpers.Clamp(GetGridPosition.Y + range, 1, Globals.universescape.GetDungeon.GetTiles.GetLength(1)-1);
 
             for (int i = 0; i < allCandidates.Length; i++)
             {
@@ -54,8 +54,7 @@ namespace privalia
             List<int> pathLength = new List<int>();
             for (int i = 0; i < candidatesPre.Count; i++)
             {
-                int count = PathFinder.FindPathCost(GetGridPosition.X, GetGridPosition.Y, candidatesPre[i].X, candidatesPre[i].Y, true);
-                pathLength.Add(count);
+                pathLength.Add(PathFinder.FindPathCost(GetGridPosition.X, GetGridPosition.Y, candidatesPre[i].X, candidatesPre[i].Y, true));
             }
 
             Vector2i[] cP = candidatesPre.ToArray();

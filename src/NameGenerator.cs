@@ -18,10 +18,10 @@ public class NameGenerator
 
 	public NameGenerator()
 	{
-		GenerateRawFileListing();
+		LoadNameFile();
 	}
 	
-	private void GenerateRawFileListing()
+	private void LoadNameFile()
 	{
 		// If the file is missing, nameBank and nameDictionary stay null.
 		string fileContents = Helpers.GetFileContents(Helpers.ContentPath(Globals.BASEDIR, NAMEFILE));
@@ -34,21 +34,21 @@ public class NameGenerator
 		// Padding at the end of the file content.
 		fileContents += "     ";
 		
-		nameBank = ParseShader(fileContents);
+		nameBank = ParseNameBank(fileContents);
 	}
 	
 	/// <summary>
 	/// Splits the text into "category { entries }" blocks. Text before each "{" becomes the trimmed
 	/// category name; entries come from Helpers.CommentStrip on the block.
 	/// </summary>
-	private string[][] ParseShader(string fileContents)
+	private string[][] ParseNameBank(string fileContents)
 	{
 		List<string> nameList = new List<string>();
 		List<string[]> bankList = new List<string[]>();
 		bool process = true;
 		int index;
 		string name;
-		int index2;
+		int endIndex;
 		string block;
 		string[] entries;
 		while(process)
@@ -62,10 +62,10 @@ public class NameGenerator
 			name = name.Trim();
 			nameList.Add(name);
 			fileContents = fileContents.Remove(0, index+1);
-			index2 = fileContents.IndexOf("}", StringComparison.CurrentCultureIgnoreCase);
+			endIndex = fileContents.IndexOf("}", StringComparison.CurrentCultureIgnoreCase);
 			// A missing "}" stops parsing and drops the category name that was just added, so the
 			// name and bank lists keep the same length.
-			if(index2 < 0)
+			if(endIndex < 0)
 			{
 				Helpers.WriteLog("Error: content/data/names.txt has a missing end bracket.");
 				nameList.RemoveAt(nameList.Count - 1);
@@ -73,10 +73,10 @@ public class NameGenerator
 			}
 			else
 			{
-				block = fileContents.Substring(0,index2);
+				block = fileContents.Substring(0,endIndex);
 				entries = Helpers.CommentStrip(block);
 				bankList.Add(entries);
-				fileContents = fileContents.Remove(0, index2+1);
+				fileContents = fileContents.Remove(0, endIndex+1);
 			}
 		  }
 		}

@@ -97,7 +97,7 @@ namespace privalia
 			this.color = Helpers.Lerp(this.startColor, this.endColor, this.lifeTransition);
 			// At lifeTransition 0.5 with sizes 10 and 30, the size is 20, and the result is
 			// truncated to an int.
-			this.size = (int)Helpers.Lerp((float)this.startSize, (float)this.endSize, this.lifeTransition);
+			this.size = (int)Helpers.Lerp(this.startSize, this.endSize, this.lifeTransition);
 			// Rotation is neither clamped nor tied to the lifetime, and it keeps growing by
 			// rotateSpeed per unit of elapsedTime.
 			this.rotation += this.rotateSpeed * elapsedTime;

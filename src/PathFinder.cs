@@ -41,8 +41,8 @@ namespace privalia
             output = new Vector2i();
             // Positions are in 16-unit tiles; there is no bounds check, so a position off the grid
             // throws on indexing.
-            int tileX = posX / 16;
-            int tileY = posY / 16;
+            int tileX = posX / Globals.TILESIZE;
+            int tileY = posY / Globals.TILESIZE;
             if (tiles[tileX, tileY].GetPassable)
             {
                 output = new Vector2i(tileX, tileY);
@@ -73,8 +73,7 @@ namespace privalia
                 return null;
             // Start and end are swapped, so the list comes back reversed: following next from the
             // returned crumb walks from the original start toward the original end.
-            BreadCrumb bestPath = FindPathReversed(worldWidth, worldHeight, end, start, useDiagonals, tiles, out cost);
-            return bestPath;
+            return FindPathReversed(worldWidth, worldHeight, end, start, useDiagonals, tiles, out cost);
         }
         /// <summary>
         /// Returns the x,y offset of diagonal tiles adjacent to a point.
@@ -170,25 +169,25 @@ namespace privalia
             // The heap orders crumbs by cost, which includes the squared distance to the goal.
             // That estimate is not a true lower bound, so the first path found is not guaranteed
             // to be the cheapest.
-            MinHeap<BreadCrumb> bestPath = new MinHeap<BreadCrumb>(256);
+            MinHeap<BreadCrumb> openList = new MinHeap<BreadCrumb>(256);
 
             BreadCrumb[,] crumbs = new BreadCrumb[worldWidth, worldHeight];
             pathCost = 0;
             BreadCrumb endCrumb;
             BreadCrumb bestCrumb = new BreadCrumb(start.X, start.Y);
             bestCrumb.cost = 0;
-            BreadCrumb temp = new BreadCrumb(end.X, end.Y);
+            BreadCrumb goal = new BreadCrumb(end.X, end.Y);
             int newX, newY, newCost, ourCost;
 
             crumbs[bestCrumb.posX, bestCrumb.posY] = bestCrumb;
 
             //Set the starting square
-            bestPath.Add(bestCrumb);
-            while (bestPath.Count > 0)
+            openList.Add(bestCrumb);
+            while (openList.Count > 0)
             {
                 //Set the new current square as the least cost square and then makes it the current one.
                 //If it's not null, it's in the minHeap.
-                bestCrumb = bestPath.ExtractFirst();
+                bestCrumb = openList.ExtractFirst();
                 bestCrumb.onClosedList = true;
                 // Only the four cross neighbours are checked; useDiagonals is ignored here.
                 for (int i = 0; i < 4; i++)//Have to use 8 for paths with diagonal.
@@ -229,7 +228,7 @@ namespace privalia
                                 // The goal is detected when first reached, before it is expanded.
                                 // pathCost is the parent's accumulated cost, which includes the
                                 // parent's heuristic term, not the step onto the goal.
-                                if (endCrumb.posX == temp.posX && endCrumb.posY == temp.posY)
+                                if (endCrumb.posX == goal.posX && endCrumb.posY == goal.posY)
                                 {
                                     endCrumb.next = bestCrumb;
                                     pathCost = bestCrumb.cost;
@@ -237,7 +236,7 @@ namespace privalia
                                 }
                                 
                                 endCrumb.onOpenList = true;
-                                bestPath.Add(endCrumb);
+                                openList.Add(endCrumb);
                             }
                         }
                     }

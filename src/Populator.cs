@@ -61,8 +61,7 @@ namespace privalia
 			//distribute them
 			for (int i = 0; i < items.Length; i++) {
 				int tileIndx = Helpers.RandInt(0, possibleTiles.Count);
-				Vector2i tilePos = possibleTiles[tileIndx];
-				items[i].SetGridPosition(tilePos);
+				items[i].SetGridPosition(possibleTiles[tileIndx]);
 				items[i].SetPositionZ(0.2f);
 				// Removing the chosen tile from the list keeps every item on a separate tile.
 				possibleTiles.RemoveAt(tileIndx);
