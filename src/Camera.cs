@@ -153,7 +153,7 @@ namespace privalia
         {
             angleTransition = 0;
             // Snapshot the current angle so the turn eases from where the camera is now.
-            startAngle = new Vector3f(this.Angle.X, this.Angle.Y, this.Angle.Z);
+            startAngle = this.Angle;
             endAngle = new Vector3f(x, y, z);
         }
         public Vector2f GetShakeVector

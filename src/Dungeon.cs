@@ -40,12 +40,11 @@ namespace privalia
 			GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)(TextureMagFilter.Linear));
 			GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)(TextureMinFilter.Linear));
 			}
-			MapGenerator mapGenerator = new MapGenerator();
-			tiles = mapGenerator.GenerateDungeon();
+			tiles = new MapGenerator().GenerateDungeon();
 			camera = new Camera();
 			// Places the camera over the map centre; each tile is 16 units, so a 64-wide map puts
 			// it at -512.
-			camera.SetPosition(tiles.GetLength(0) / 2 * -16, tiles.GetLength(1) / 2 * -16, camera.Position.Z);
+			camera.SetPosition(tiles.GetLength(0) / 2 * -Globals.TILESIZE, tiles.GetLength(1) / 2 * -Globals.TILESIZE, camera.Position.Z);
 		}
 
 		public void UpdateInput(int elapsedTime)

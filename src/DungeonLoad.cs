@@ -28,7 +28,7 @@ namespace privalia
             // Centring the origin on the text bounds makes the position below the text's centre
             // rather than its top-left corner.
             loadtext.Origin = new Vector2f(loadtext.GetLocalBounds().Width / 2, loadtext.GetLocalBounds().Height / 2);
-            loadtext.Position = new Vector2f(middle.X, middle.Y);
+            loadtext.Position = middle;
 
             base.Initialize();
         }

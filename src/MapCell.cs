@@ -30,12 +30,7 @@ namespace privalia
         {
             get
             {
-                if (cellType == CellType.exterior || cellType == CellType.wall)
-                {
-                    return true;
-                }
-
-                return false;
+                return cellType == CellType.exterior || cellType == CellType.wall;
             }
         }
 

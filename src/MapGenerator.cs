@@ -15,7 +15,7 @@ namespace privalia {
         /// Cave automaton tuning: a cell inside the lake box starts clear when RandInt(0, 100)
         /// &lt;= this value.
         /// </summary>
-        private int INITIAL_WALL_CHANCE_PERCENT = 52;
+        private int INITIAL_CLEAR_CHANCE_PERCENT = 52;
         private int WALL_CONVERSION_GENERATION_COUNT = 16;
         /// <summary>
         /// An exterior cell stays exterior with at least this many exterior neighbours; a clear
@@ -87,7 +87,7 @@ namespace privalia {
             var returnCells = new TerrainTile[MAPWIDTH,MAPHEIGHT];
             for (int i = 0; i < MAPWIDTH; i++) {
                 for (int j = 0; j < MAPHEIGHT; j++) {
-                    returnCells[i,j] = new TerrainTile(new Vector3f(i * 16, j * 16, 0));
+                    returnCells[i,j] = new TerrainTile(new Vector3f(i * Globals.TILESIZE, j * Globals.TILESIZE, 0));
                     returnCells[i,j].SetRoomID(mapCells[i,j].roomID);
                     // Passability comes from IsBlocked, which the generator also uses to decide
                     // walls and diagonals.
@@ -125,15 +125,14 @@ namespace privalia {
             // Bounded by 8192 tries so it stops even if too few matching rooms exist. When every
             // candidate is removed, the next RandInt(0, 0) indexes an empty list.
             for (int i = 0; i < 8192; i++) {
-                int n = Helpers.RandInt(0, possibleTiles.Count);
-                var chosenTile = possibleTiles[n];
+                var chosenTile = possibleTiles[Helpers.RandInt(0, possibleTiles.Count)];
                 if (!mapCells[chosenTile.X, chosenTile.Y, zLevel + 1].IsBlocked) {
-                    transitions.Add(new Vector2i(chosenTile.X, chosenTile.Y));
-                    int currentRoomId = mapCells[chosenTile.X, chosenTile.Y, zLevel - 1].roomID;
+                    transitions.Add(chosenTile);
+                    int chosenRoomID = mapCells[chosenTile.X, chosenTile.Y, zLevel - 1].roomID;
                     // Go through and remove all tiles with the same room id as the currently selected tile
                     for (int j = possibleTiles.Count - 1; j >= 0; j--) {
                         int roomID = mapCells[possibleTiles[j].X, possibleTiles[j].Y, zLevel - 1].roomID;
-                        if (roomID == currentRoomId) {
+                        if (roomID == chosenRoomID) {
                             possibleTiles.RemoveAt(j);
                         }
                     }
@@ -230,8 +229,7 @@ namespace privalia {
                 if (basemap[posX + filledPositions[1].X, posY + filledPositions[1].Y].IsBlocked) {
                     if (!basemap[posX + clearPositions[0].X, posY + clearPositions[0].Y].IsBlocked) {
                         if (!basemap[posX + clearPositions[1].X, posY + clearPositions[1].Y].IsBlocked) {
-                            float rng = Helpers.RandFloat();
-                            if (rng > 0.5) {
+                            if (Helpers.RandFloat() > 0.5) {
                                 basemap[posX + filledPositions[0].X, posY + filledPositions[0].Y].cellType = CellType.clear;
                             } else {
                                 basemap[posX + filledPositions[1].X, posY + filledPositions[1].Y].cellType = CellType.clear;
@@ -272,7 +270,7 @@ namespace privalia {
             var terrainTiles = new TerrainTile[MAPWIDTH,MAPHEIGHT];
             for (int i = 0; i < MAPWIDTH; i++) {
                 for (int j = 0; j < MAPHEIGHT; j++) {
-                    terrainTiles[i,j] = new TerrainTile(new Vector3f(i * 16, j * 16, 0));
+                    terrainTiles[i,j] = new TerrainTile(new Vector3f(i * Globals.TILESIZE, j * Globals.TILESIZE, 0));
                     terrainTiles[i,j].SetPassable(!basemap[i,j].IsBlocked);
                 }
             }
@@ -285,10 +283,10 @@ namespace privalia {
         /// </summary>
         private MapCell[,] MarkOutsideWalls(MapCell[,] basemap) {
             var markCells = new List<System.Drawing.Point>();
-            // Step 1: Flood fill around outside walls
+            // Flood fill around outside walls
 
             this.FloodFillExterior(basemap, 0, 0, markCells);
-            // Step 2: Mark all perimeter tiles
+            // Mark all perimeter tiles
             for (int i = 0; i < markCells.Count; i++) {
                 int targetX = markCells[i].X;
                 int targetY = markCells[i].Y;
@@ -503,20 +501,20 @@ namespace privalia {
             for (int i = 0; i < MAPWIDTH; i++) {
                 for (int j = 0; j < MAPHEIGHT; j++) {
                     if (basemap[i,j].liquid == target) {
-                        int adjacentMultipleCount = 0;
+                        int differingNeighborCount = 0;
                         for (int m = 0; m < 4; m++) {
                             Vector2i surroundingTile = PathFinder.GetSurroundingCross(m);
                             int offsetX = surroundingTile.X;
                             int offsetY = surroundingTile.Y;
                             if (this.IsCellValid(i + offsetX, j + offsetY, basemap) && this.IsCellValid(i, j, basemap)) {
                                 if (basemap[i + offsetX, j + offsetY].liquid != target) {
-                                    adjacentMultipleCount++;
+                                    differingNeighborCount++;
                                 }
                             }
                         }
                         // Changes are collected first so a replacement cannot affect the neighbour
                         // counts of cells checked later.
-                        if (adjacentMultipleCount >= 4) {
+                        if (differingNeighborCount >= 4) {
                             replaceList.Add(new System.Drawing.Point(i, j));
                         }
                     }
@@ -592,7 +590,7 @@ namespace privalia {
             for (i = 0; i < MAPWIDTH; i++) {
                 for (j = 0; j < MAPHEIGHT; j++) {
                     if (i >= MAPWIDTH * xStart && i <= MAPWIDTH * (xStart + width) && j >= MAPHEIGHT * yStart && j <= MAPHEIGHT * (yStart + height)) {
-                        if (Helpers.RandInt(0, 100) <= INITIAL_WALL_CHANCE_PERCENT) {
+                        if (Helpers.RandInt(0, 100) <= INITIAL_CLEAR_CHANCE_PERCENT) {
                             mapCells[i,j].cellType = CellType.clear;
                         } else {
                             mapCells[i,j].cellType = CellType.exterior;
@@ -651,10 +649,9 @@ namespace privalia {
             // The largest ID checked is 255.
             int checkCount = 256;
             int[] roomIDSizes = new int[checkCount];
-            int i, count;
+            int i;
             for (i = 0; i < checkCount; i++) {
-                count = this.FindCellCountWithID(basemap, i);
-                roomIDSizes[i] = count;
+                roomIDSizes[i] = this.FindCellCountWithID(basemap, i);
             }
 
             // Stays -1 when there are no blobs, so no cell matches and the cave is empty.
@@ -835,8 +832,7 @@ namespace privalia {
         private bool AttemptBuildCorridorAndRoom(MapCell[,] basemap, MapCell perimeterCell, Direction buildDirection) {
             int width, height;
             int topleftX, topleftY;
-            bool isValid = this.CheckBuildableCorridor(basemap, perimeterCell, buildDirection, out topleftX, out topleftY, out width, out height);
-            if (!isValid) {
+            if (!this.CheckBuildableCorridor(basemap, perimeterCell, buildDirection, out topleftX, out topleftY, out width, out height)) {
                 return false;
             }
 
@@ -857,8 +853,7 @@ namespace privalia {
                 startPoint.Y = perimeterCell.Y;
             }
 
-            bool roomBuilt = this.AttemptBuildRoom(basemap, startPoint.X, startPoint.Y, buildDirection);
-            if (!roomBuilt) {
+            if (!this.AttemptBuildRoom(basemap, startPoint.X, startPoint.Y, buildDirection)) {
                 // Failed to build room, so fail out of this as well
                 return false;
             }
@@ -921,8 +916,7 @@ namespace privalia {
         private bool AttemptBuildRoom(MapCell[,] basemap, int doorX, int doorY, Direction buildDirection) {
             int roomWidth, roomHeight;
             int topleftX, topleftY;
-            bool roomBuilt = this.CheckBuildableArea(basemap, doorX, doorY, buildDirection, out roomWidth, out roomHeight, out topleftX, out topleftY);
-            if (!roomBuilt) {
+            if (!this.CheckBuildableArea(basemap, doorX, doorY, buildDirection, out roomWidth, out roomHeight, out topleftX, out topleftY)) {
                 // Failed to build room, so fail out of this as well
                 return false;
             }
@@ -1011,9 +1005,7 @@ namespace privalia {
             if (perimeter.Length <= 0) {
                 return null;
             }
-            int rand = Helpers.RandInt(0, perimeter.Length);
-            var returnWaypoint = perimeter[rand];
-            return returnWaypoint;
+            return perimeter[Helpers.RandInt(0, perimeter.Length)];
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace privalia
 
 		public TerrainTile(Vector3f pos):base(pos)
         {
-			size = 16;
+			size = Globals.TILESIZE;
         }
 
 		public bool GetDiscovered { get { return isDiscovered; } }

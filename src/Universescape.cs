@@ -53,8 +53,7 @@ namespace privalia {
 			levelText.Color = new Color(128, 128, 128);
 			entityFactory = new EntityFactory();
 			entities = new List<Entity>();
-			Player player = new Player(new Vector3f(0, 0, CHARACTER_Z));
-			entities.Add(player);
+			entities.Add(new Player(new Vector3f(0, 0, CHARACTER_Z)));
 			GenerateDungeon();
 			base.Initialize();
 		}
@@ -67,16 +66,13 @@ namespace privalia {
 					entities.RemoveAt(x);
 				}
 			}
-			Vector2i player = DungeonHelpers.FindRandomEmptyTile();
-			entities[0].SetGridPosition(new Vector2i(player.X, player.Y));
-			Vector2i stairpos = DungeonHelpers.FindStairsCandidate(new Vector2i(entities[0].GetGridPosition.X,
-				entities[0].GetGridPosition.Y));
+			entities[0].SetGridPosition(DungeonHelpers.FindRandomEmptyTile());
+			Vector2i stairpos = DungeonHelpers.FindStairsCandidate(entities[0].GetGridPosition);
 			// Grid cells are 16 pixels, so cell (3, 5) is placed at (48, 80).
-			Entity stairs = new Entity(new Vector3f(stairpos.X * 16, stairpos.Y * 16, ENVIRONMENT_Z));
+			Entity stairs = new Entity(new Vector3f(stairpos.X * Globals.TILESIZE, stairpos.Y * Globals.TILESIZE, ENVIRONMENT_Z));
 			stairs.SetSprite("stairs");
 			entities.Add(stairs);
-			Populator populator = new Populator();
-			populator.Populate(entityFactory);
+			new Populator().Populate(entityFactory);
 			levelText.DisplayedString = string.Format("Dungeon level {0}", dungeonLevel);
 			DungeonHelpers.UpdateLOS(entities[0].GetGridPosition.X, entities[0].GetGridPosition.Y, LOS_RANGE);
 		}
