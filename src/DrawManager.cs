@@ -56,8 +56,7 @@ namespace privalia
                     continue;
                 }
                 // for each line parse key string into path name, image coords, deltas if they exist
-                int l = raw_key.Length;
-                for (int i = 0; i < l; i++)
+                for (int i = 0; i < raw_key.Length; i++)
                 {
                     string path; int x, y, width, height;
 
@@ -216,8 +215,7 @@ namespace privalia
 
         public static RectangleShape MakeFullscreenRectangle()
         {
-            RectangleShape rect = MakeRectangle("blank", new Vector2f(Globals.optionsData.videoWidth, Globals.optionsData.videoHeight));
-            return rect;
+            return MakeRectangle("blank", new Vector2f(Globals.optionsData.videoWidth, Globals.optionsData.videoHeight));
         }
 
         public static Sprite MakeSprite(string spriteName)
@@ -312,8 +310,8 @@ namespace privalia
             GL.LoadIdentity();
             // Aspect ratio for the frustum; a 1280x720 window gives about 1.78, so x spans -1.78
             // to 1.78 at the near plane.
-            float dimension = ((float)Globals.screenManager.App.Size.X / (float)Globals.screenManager.App.Size.Y);
-            GL.Frustum(-dimension, dimension, -1.0f, 1.0f, 1.0f, 4096.0f);
+            float aspectRatio = ((float)Globals.screenManager.App.Size.X / (float)Globals.screenManager.App.Size.Y);
+            GL.Frustum(-aspectRatio, aspectRatio, -1.0f, 1.0f, 1.0f, 4096.0f);
 
             GL.Enable(EnableCap.Texture2D);
         }
@@ -364,7 +362,7 @@ namespace privalia
 
             OpenTK.Vector3 pos;
             Glu.UnProject(new OpenTK.Vector3(winX, winY, winZ), modelview, projection, viewport, out pos);
-            return new Vector3f((float)pos.X, (float)pos.Y, (float)pos.Z);
+            return new Vector3f(pos.X, pos.Y, pos.Z);
         }
 
         public static OpenTK.Vector4 UnProject(Vector2i mouse)
@@ -382,7 +380,7 @@ namespace privalia
             // Reads the depth buffer under the cursor so the unprojected point lies on the drawn
             // surface, not the near plane.
             GL.ReadPixels(mouse.X, viewport[3] - mouse.Y, 1, 1, OpenTK.Graphics.PixelFormat.DepthComponent, PixelType.Float, ref zPos);
-            mouse3.Z = (float)zPos;
+            mouse3.Z = zPos;
 
             // Now un-project to find our actual 3D position.
             OpenTK.Vector3 ray;
@@ -430,14 +428,14 @@ namespace privalia
             Matrix4 PROJECTION = new Matrix4();
             Vector4 VIEWPORT = new Vector4();
 
-            GL.GetFloat(GetPName.ModelviewMatrix, out PROJECTION);
-            GL.GetFloat(GetPName.ProjectionMatrix, out MODELVIEW);
+            GL.GetFloat(GetPName.ModelviewMatrix, out MODELVIEW);
+            GL.GetFloat(GetPName.ProjectionMatrix, out PROJECTION);
             GL.GetFloat(GetPName.Viewport, out VIEWPORT);
 
-            Vector4 ProjectedPos = Vector4.Transform(ObjectPos, PROJECTION);
-            Vector4 ScreenPos = Vector4.Transform(ProjectedPos, MODELVIEW);
+            Vector4 EyePos = Vector4.Transform(ObjectPos, MODELVIEW);
+            Vector4 ClipPos = Vector4.Transform(EyePos, PROJECTION);
 
-            Vector3 ndc = new Vector3(ScreenPos.X / ScreenPos.W, ScreenPos.Y / ScreenPos.W, ScreenPos.Z / ScreenPos.W);
+            Vector3 ndc = new Vector3(ClipPos.X / ClipPos.W, ClipPos.Y / ClipPos.W, ClipPos.Z / ClipPos.W);
 
             // Maps normalized device coordinates -1..1 to viewport pixels: ndc X 0 in an 800 wide
             // viewport at X 0 gives 400.
@@ -486,16 +484,10 @@ namespace privalia
         /// </summary>
         public void SetOGLData(float imageWidth, float imageHeight)
         {
-            int a, b, i, j;
-            a = startX;
-            b = startY;
-            i = width;
-            j = height;
-
-            OglX1 = (float)a / imageWidth;
-            OglX2 = (float)(a + i) / imageWidth;
-            OglY1 = (float)b / imageHeight;
-            OglY2 = (float)(b + j) / imageHeight;
+            OglX1 = (float)startX / imageWidth;
+            OglX2 = (float)(startX + width) / imageWidth;
+            OglY1 = (float)startY / imageHeight;
+            OglY2 = (float)(startY + height) / imageHeight;
         }
     }
 }

@@ -41,8 +41,8 @@ namespace privalia
 					// one tried.
 					for (int i = 0; i < 16384; i++)
 					{
-						string dd = i.ToString("D4");
-						fileName = System.IO.Path.Combine(StorageManager.GetSettingsDirectory(), string.Format("crash{0}.txt", dd));
+						string paddedNumber = i.ToString("D4");
+						fileName = System.IO.Path.Combine(StorageManager.GetSettingsDirectory(), string.Format("crash{0}.txt", paddedNumber));
 						if (!System.IO.File.Exists(fileName))
 							break;
 					}

@@ -100,7 +100,7 @@ namespace privalia {
             get { return mouseButtonState[(int)mouseButtons.LEFT]; }
         }
 		public static bool MouseLeftClick {
-			get { return MouseButtonPressed((int) mouseButtons.LEFT) ? true : false; }
+			get { return MouseButtonPressed((int) mouseButtons.LEFT); }
 		}
 
 		public static bool MouseLeftJustReleased {
@@ -121,14 +121,14 @@ namespace privalia {
 			}
 		}
 		public static bool MouseRightClick {
-			get { return MouseButtonPressed((int) mouseButtons.RIGHT) ? true : false; }
+			get { return MouseButtonPressed((int) mouseButtons.RIGHT); }
 		}
 
 		public static bool MouseMiddleHeld {
             get { return mouseButtonState[(int)mouseButtons.MIDDLE]; }
 		}
 		public static bool MouseMiddleClick {
-			get { return MouseButtonPressed((int) mouseButtons.MIDDLE) ? true : false; }
+			get { return MouseButtonPressed((int) mouseButtons.MIDDLE); }
 		}
 
 		public static bool MouseMiddleJustReleased {
@@ -139,11 +139,11 @@ namespace privalia {
 		}
 
 		public static bool MouseWheelUp {
-			get { return mouseWheelDelta > 0 ? true : false; }
+			get { return mouseWheelDelta > 0; }
 		}
 
 		public static bool MouseWheelDown {
-			get { return mouseWheelDelta < 0 ? true : false; }
+			get { return mouseWheelDelta < 0; }
 		}
 
 		/// <summary>
@@ -240,8 +240,8 @@ namespace privalia {
 			}
 		}
 
-		static bool JoyButtonPressed(int joyIndex, int iKey) {
-			if (!lastJoyButtonState[joyIndex][iKey] && joyButtonState[joyIndex][iKey])
+		static bool JoyButtonPressed(int joyIndex, int button) {
+			if (!lastJoyButtonState[joyIndex][button] && joyButtonState[joyIndex][button])
 				return true;
 			return false;
 		}
@@ -284,9 +284,9 @@ namespace privalia {
 		/// <param name="e"></param>
 		static void UpdateTextEvent(object sender, TextEventArgs e) {
 			for (int i = 0; i < e.Unicode.Length; ++i) {
-				char temp = e.Unicode[i];
+				char character = e.Unicode[i];
 				// Control characters (Backspace and Delete arrive as text too) are edits, not text.
-				if (!charIsValid(temp) || char.IsControl(temp)) {
+				if (!charIsValid(character) || char.IsControl(character)) {
 					return;
 				}
 			}
@@ -399,13 +399,13 @@ namespace privalia {
 		/// </summary>
 		private static void MoveJoystick(int controlIndex, int x, int y) {
 			if (Math.Abs(x) < 40 && Math.Abs(y) < 40) return;
-			Vector2f temp = Helpers.normalize(new Vector2f(x, y)); 
+			Vector2f direction = Helpers.normalize(new Vector2f(x, y)); 
 			float val = Math.Max(Math.Abs(x), Math.Abs(y));
 			val -= 40;//magic number 40, for the analog threshold
 			val /= 60;//magic number 60
 			float speed = Helpers.Lerp(1f, 14f, val);
-			mousePosX[controlIndex] += (int) (temp.X * speed);
-			mousePosY[controlIndex] += (int) (temp.Y * speed);
+			mousePosX[controlIndex] += (int) (direction.X * speed);
+			mousePosY[controlIndex] += (int) (direction.Y * speed);
 			if (mousePosX[controlIndex] < 0)
 				mousePosX[controlIndex] = 0;
 			if (mousePosX[controlIndex] > Globals.optionsData.videoWidth)
@@ -455,7 +455,7 @@ namespace privalia {
 		}
 
 		public static bool PressKey(Keyboard.Key key) {
-			Keyboard.Key[] keys = GetKeyInt(key);
+			Keyboard.Key[] keys = GetEquivalentKeys(key);
 			for (int i = 0; i < keys.Length; ++i) {
 				if (KeyPressed((int) keys[i])) {
 					return true;
@@ -465,7 +465,7 @@ namespace privalia {
 		}
 
 		public static bool HoldKey(Keyboard.Key key) {
-			Keyboard.Key[] keys = GetKeyInt(key);
+			Keyboard.Key[] keys = GetEquivalentKeys(key);
 			for (int i = 0; i < keys.Length; ++i) {
 				if (keyboardState[(int) keys[i]]) {
 					return true;
@@ -478,7 +478,7 @@ namespace privalia {
 		/// Returns the equivalence group that contains the key, or the key alone if it is in no
 		/// group.
 		/// </summary>
-		private static Keyboard.Key[] GetKeyInt(Keyboard.Key key){
+		private static Keyboard.Key[] GetEquivalentKeys(Keyboard.Key key){
 			for (int y = 0; y < equivalents.Length; ++y) {
 				for (int x = 0; x < equivalents[y].Length; ++x) {
 					if (equivalents[y][x] == key) {

@@ -169,13 +169,13 @@ namespace privalia
                 // Any value above zero means on; zero or a negative value means off. The same rule
                 // applies to -sound.
                 if (Helpers.ParseCommandline(args, "-fullscreen", out commandFullscreen))
-                    Globals.optionsData.fullscreen = (commandFullscreen > 0) ? true : false;
+                    Globals.optionsData.fullscreen = commandFullscreen > 0;
 
                 if (Helpers.ParseCommandline(args, "-framerate", out commandFramelimit))
                     Globals.optionsData.framelimit = commandFramelimit;
 
                 if (Helpers.ParseCommandline(args, "-sound", out commandSoundEnabled))
-                    Globals.optionsData.soundEnabled = (commandSoundEnabled > 0) ? true : false;
+                    Globals.optionsData.soundEnabled = commandSoundEnabled > 0;
 
                 if (Helpers.ParseCommandline(args, "-x", out commandScreenPosX))
                     Globals.optionsData.screenPosX = commandScreenPosX;
