@@ -68,23 +68,22 @@ namespace privalia
 
 			List<SoundCue> list = new List<SoundCue>();
 
-			for (int line = 0; line < contentFolders.Length; line++)
+			for (int folderIndex = 0; folderIndex < contentFolders.Length; folderIndex++)
 			{
-				string fileContents = Helpers.GetFileContents(Helpers.ContentPath(new string[] { contentFolders[line] }, FILENAME));
+				string fileContents = Helpers.GetFileContents(Helpers.ContentPath(new string[] { contentFolders[folderIndex] }, FILENAME));
 				SoundCue[] tmpCues;
 				// A folder whose file is missing or has an unclosed brace is logged and skipped
 				// instead of aborting the load.
 				if (!ParseSoundShader(fileContents, out tmpCues))
 				{
-					Helpers.WriteLog(string.Format("*** AudioManager: Failed to load audio text file: {0}/{1}/{2}", contentFolders[line], FOLDERNAME, FILENAME));
+					Helpers.WriteLog(string.Format("*** AudioManager: Failed to load audio text file: {0}/{1}/{2}", contentFolders[folderIndex], FOLDERNAME, FILENAME));
 					continue;
 				}
-				Predicate<SoundCue> match = null;
 
 				//remove named duplicates. Later entries take priority.
 				for (int i = 0; i < tmpCues.Length; i++)
 				{
-					int index = list.FindIndex(match =
+					int index = list.FindIndex(
 						(SoundCue cue) =>
 						{
 							return cue.CueName.Equals(tmpCues[i].CueName, StringComparison.InvariantCultureIgnoreCase);
@@ -114,7 +113,7 @@ namespace privalia
 			int count = 0;
 
 			string[] bufferList = GenerateBufferList(cueArray);
-			List<SoundBuffer> bufferList1 = new List<SoundBuffer>();
+			List<SoundBuffer> buffers = new List<SoundBuffer>();
 
 			for (int nameCount = 0; nameCount < bufferList.Length; nameCount++) //step through all unique buffer names
 			{
@@ -136,7 +135,7 @@ namespace privalia
 					try
 					{
 						SoundBuffer buffer = new SoundBuffer(contentString);
-						bufferList1.Add(buffer);
+						buffers.Add(buffer);
 						assetDictionary.Add(bufferList[nameCount], count);
 						count++;
 						Helpers.WriteLog(string.Format("AudioManager: loaded \"{0}\" {1}", bufferList[nameCount], contentString));
@@ -147,7 +146,7 @@ namespace privalia
 				Helpers.WriteLog(string.Format("*** AudioManager: failed to load sound asset: {0}", bufferList[nameCount]));
 			}
 
-			assetArray = bufferList1.ToArray();
+			assetArray = buffers.ToArray();
 		}
 
 		/// <summary>
@@ -213,13 +212,13 @@ namespace privalia
 			List<SoundCue> list = new List<SoundCue>();
 
 			//sound definitions
-			bool finished = true;
-			while (finished)
+			bool searching = true;
+			while (searching)
 			{
 				int startIndex = fileContents.IndexOf("{", System.StringComparison.CurrentCultureIgnoreCase);
 				if (startIndex < 0) //not found
 				{
-					finished = false;
+					searching = false;
 				}
 				else //found openning bracket
 				{
@@ -230,15 +229,15 @@ namespace privalia
 					int closingBracket = fileContents.IndexOf("}", System.StringComparison.CurrentCultureIgnoreCase);
 					if (closingBracket < 0) //not found
 					{
-						finished = false;
+						searching = false;
 						return false;
 					}
 
 					string tmpFileContents = fileContents.Substring(0, closingBracket);
-					string[] tmpSoundCue = Helpers.CommentStrip(tmpFileContents);
+					string[] soundNames = Helpers.CommentStrip(tmpFileContents);
 					fileContents = fileContents.Remove(0, closingBracket + 1);
 
-					list.Add(new SoundCue(cueName, tmpSoundCue));
+					list.Add(new SoundCue(cueName, soundNames));
 				}
 			}
 
@@ -258,12 +257,11 @@ namespace privalia
 			{
 				int index = Helpers.GetDictionaryIndex(cueName, cueDictionary);
 				int bufferIndex = soundCues[index].CueHistory[0];
-				Sound sound = new Sound
+				return new Sound
 				{
 					SoundBuffer = soundBuffer[bufferIndex],
 					RelativeToListener = true
 				};
-				return sound;
 			}
 			catch { return null; }
 		}
@@ -299,23 +297,23 @@ namespace privalia
         /// With two or more sounds, advances one step per play and reshuffles once the end is
         /// reached, so each sound plays once per round.
         /// </summary>
-        static int GetSoundCueHistory(int bufferIndex) // gets a random sound from the cue array
+        static int GetSoundCueHistory(int cueIndex) // gets a random sound from the cue array
 		{
-			int arrayLength = soundCues[bufferIndex].Sounds.Length;
+			int arrayLength = soundCues[cueIndex].Sounds.Length;
 			if (arrayLength <= 0)
 				return -1;
 			else if (arrayLength <= 1) //return the only sound
-				return soundCues[bufferIndex].CueHistory[0];
+				return soundCues[cueIndex].CueHistory[0];
 			//else if cue history needs to be shuffled
-			else if (soundCues[bufferIndex].PlayHistory >= soundCues[bufferIndex].Sounds.Length - 1)
+			else if (soundCues[cueIndex].PlayHistory >= soundCues[cueIndex].Sounds.Length - 1)
 			{
 				//shuffle the cue history
-				soundCues[bufferIndex].ShuffleArray();
+				soundCues[cueIndex].ShuffleArray();
 			}
 			else
-				soundCues[bufferIndex].UpdateHistory();
+				soundCues[cueIndex].UpdateHistory();
 
-			return soundCues[bufferIndex].CueHistory[soundCues[bufferIndex].PlayHistory];
+			return soundCues[cueIndex].CueHistory[soundCues[cueIndex].PlayHistory];
 		}
 		
         /// <summary>

@@ -143,7 +143,7 @@ namespace privalia
         /// </summary>
         public static void LoadAssets(string[] contentFolders)
         {
-            // Step 1: Load all strings.
+            // Load all strings.
             LoadStringAssets(contentFolders, out strings, out stringDictionary);
         }
 

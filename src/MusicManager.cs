@@ -169,12 +169,12 @@ namespace privalia
 		
 		//get the index of a sound by string name. This is necessary because we cannot hard
 		//lock stuff in caches to specific classarray indicees
-		private static int GetMusicIndex(string filename)
+		private static int GetMusicIndex(string musicName)
 		{
 			if (musicCues == null || musicCues.Length <= 0) return -1;
 			for (int i = 0; i < musicCues.Length; i++) {
 				// Returns the first case-insensitive match, or -1 when nothing matches.
-				if (string.Compare(filename, musicCues[i].Name, true) == 0) {
+				if (string.Compare(musicName, musicCues[i].Name, true) == 0) {
 					return i;
 				}
 			}

@@ -23,9 +23,7 @@ namespace privalia
 		/// </returns>
 		public static bool SettingsFileExists()
 		{
-			if (File.Exists(System.IO.Path.Combine(StorageManager.GetSettingsDirectory(), SETTINGSFILE)))
-				return true;
-			return false;
+			return File.Exists(System.IO.Path.Combine(StorageManager.GetSettingsDirectory(), SETTINGSFILE));
 		}
 		
 		/// <summary>
@@ -45,18 +43,18 @@ namespace privalia
 		{
 			for (int i = 0; i < rawlines.Length; i++) {
 				// Any run of spaces or tabs separates tokens, and the first token is the key.
-				string[] line = rawlines[i].Split(new char[] {' ', '\t'}, StringSplitOptions.RemoveEmptyEntries);
+				string[] tokens = rawlines[i].Split(new char[] {' ', '\t'}, StringSplitOptions.RemoveEmptyEntries);
 				// A line without both a key and a value is logged and skipped on every lookup, so
 				// it is reported once for each key searched.
-				if (line.Length < 2) {
+				if (tokens.Length < 2) {
 					//must have at least a key value pair
 					Helpers.WriteLog(string.Format("*** OptionsManager: Invalid line: {0}", rawlines[i]));
 					continue;
 				}
-				line[0] = line[0].Trim();
+				tokens[0] = tokens[0].Trim();
 				// Keys match ignoring case, and if a key appears twice the first matching line
 				// wins.
-				if (string.Compare(line[0], key, true) == 0)
+				if (string.Compare(tokens[0], key, true) == 0)
 					return i;
 			}
 			return -1;
@@ -122,8 +120,7 @@ namespace privalia
 			if (string.IsNullOrEmpty(rawValue)) return false;
 			// A value that is not a whole number returns false with value 0, so callers fall back
 			// to their default.
-			if (!int.TryParse(rawValue, out value)) return false;
-			return true;
+			return int.TryParse(rawValue, out value);
 		}
 		
 		/// <summary>
@@ -196,23 +193,23 @@ namespace privalia
 		/// </returns>
 		public static OptionsData ReadConfigFile()
 		{
-			string sysdir = System.IO.Path.Combine(StorageManager.GetSettingsDirectory(), SETTINGSFILE);
+			string path = System.IO.Path.Combine(StorageManager.GetSettingsDirectory(), SETTINGSFILE);
 			
-			Helpers.WriteLog(string.Format("OptionsManager: loading settings: {0}", sysdir));
+			Helpers.WriteLog(string.Format("OptionsManager: loading settings: {0}", path));
 			
-			if (!File.Exists(sysdir))
+			if (!File.Exists(path))
 			{
-				Helpers.WriteLog(string.Format("*** OptionsManager: Cannot find settings file: {0}", sysdir));
+				Helpers.WriteLog(string.Format("*** OptionsManager: Cannot find settings file: {0}", path));
 				// A missing or empty file is replaced by writing the current Globals.optionsData,
 				// and the caller gets those options back in both cases.
 				WriteConfigFile();
 				return Globals.optionsData;
 			}
 			
-			string configLines = Helpers.GetFileContents(sysdir);
+			string configLines = Helpers.GetFileContents(path);
 			if (string.IsNullOrEmpty(configLines))
 			{
-				Helpers.WriteLog(string.Format("*** OptionsManager: Settings file empty: {0}", sysdir));
+				Helpers.WriteLog(string.Format("*** OptionsManager: Settings file empty: {0}", path));
 				WriteConfigFile();
 				return Globals.optionsData;
 			}

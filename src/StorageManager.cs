@@ -184,8 +184,7 @@ namespace privalia
 
         public static OptionsData LoadOptions()
         {
-            OptionsData optionsData = new OptionsData();
-            return optionsData;
+            return new OptionsData();
         }
 
         #endregion
@@ -425,8 +424,7 @@ namespace privalia
 
         public static string GetModFullPath(string modName)
         {
-            string result = Path.Combine(StorageManager.GetSettingsDirectory(), Path.Combine(StorageManager.MODDIR, modName));
-            return result;
+            return Path.Combine(StorageManager.GetSettingsDirectory(), Path.Combine(StorageManager.MODDIR, modName));
         }
 
         /// <summary>
@@ -498,12 +496,7 @@ namespace privalia
                 StorageManager.CreateSettingsDirectory(fullModDir);
             }
 
-            if (Helpers.WriteTextFile(rawContent, Path.Combine(fullModDir, MODFILE)))
-            {
-                return true;
-            }
-
-            return false;
+            return Helpers.WriteTextFile(rawContent, Path.Combine(fullModDir, MODFILE));
         }
 
         /// <summary>
