@@ -19,7 +19,7 @@ public class DeathScreen : Screen {
 		// Origin at the text's middle so Position places the text's center, not its top-left
 		// corner.
 		maintitle.Origin = new Vector2f(maintitle.GetLocalBounds().Width/2,maintitle.GetLocalBounds().Height/2);
-		maintitle.Position = new Vector2f(center.X, center.Y);
+		maintitle.Position = center;
 		anykey = new Text("press Enter to restart",TextManager.GetFont(Fonts.Default),30);
 		anykey.Origin = new Vector2f(anykey.GetLocalBounds().Width/2,anykey.GetLocalBounds().Height/2);
 		anykey.Position = new Vector2f(center.X, center.Y+300);

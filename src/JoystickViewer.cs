@@ -98,7 +98,7 @@ namespace privalia
                  {
                      // One line per button: with buttons 0 and 2 held, the column reads 0, -, 2,
                      // then thirteen more dashes.
-                     buttonText += (buttons[i][l] == true ? l.ToString() : "-") + "\n";
+                     buttonText += (buttons[i][l] ? l.ToString() : "-") + "\n";
                  }
                  textButton[i].DisplayedString = buttonText;
             }

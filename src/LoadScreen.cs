@@ -135,13 +135,12 @@ namespace privalia
                 Screenmanager.App.SetTitle(Localization.Get("gametitle"));
                 Helpers.AddLogSysInfo();
                 Helpers.WriteLog("Loadscreen done. Starting game...");
-                Titlescreen newScreen = new Titlescreen();
-                Screenmanager.AddScreen(newScreen);
+                Screenmanager.AddScreen(new Titlescreen());
                 return;
             }
 
             loadEvent currentLoad = loadEvents[loadIndex];
-            if (currentLoad.StartedLoad == false)
+            if (!currentLoad.StartedLoad)
             {
                 currentLoad.DoLoad();
                 currentLoad.StartedLoad = true;

@@ -26,7 +26,7 @@ public class PauseScreen : Screen {
 		credits.Origin = new Vector2f(credits.GetLocalBounds().Width/2,credits.GetLocalBounds().Height/2);
 		// Credits are centered on the shared point, between the title 200 pixels above and the key
 		// hints 300 pixels below.
-		credits.Position = new Vector2f(center.X, center.Y);
+		credits.Position = center;
     credits.Color = new Color(160,160,160);
     base.Initialize();
   }

@@ -18,7 +18,7 @@ namespace privalia
 
         float sliderTransition;
         float lastSliderTransition;
-        bool isActive;
+        bool isDragging;
 
         float chimeTimer;
 
@@ -42,27 +42,27 @@ namespace privalia
         public override void UpdateInput(int elapsedTime)
         {
             Rectangle boundary = GetSliderBoundary();
-            bool mouseoverRight;
+            bool isMouseOver;
             // If it's moused over and mouse left click
             if (InputManager.MousePosX > positionX - width / 2 && InputManager.MousePosX < positionX + width / 2
                 && InputManager.MousePosY > positionY - height / 2 && InputManager.MousePosY < positionY + height / 2)
-                mouseoverRight = true;
+                isMouseOver = true;
             else
-                mouseoverRight = false;
+                isMouseOver = false;
 
             // Dragging begins with a click inside the button and continues, even if the mouse
             // leaves, until the button is released anywhere.
-            if (mouseoverRight && InputManager.MouseLeftClick)
+            if (isMouseOver && InputManager.MouseLeftClick)
             {
-                isActive = true;
+                isDragging = true;
             }
             else if (InputManager.MouseLeftJustReleased)
             {
-                isActive = false;
+                isDragging = false;
             }
 
 
-            if (mouseoverRight)
+            if (isMouseOver)
             {
                 // Hover fades in at a positive rate and out at a negative one.
                 hoverTransition = Helpers.Transition(elapsedTime, hoverTransition, 0.2f);
@@ -72,7 +72,7 @@ namespace privalia
                 hoverTransition = Helpers.Transition(elapsedTime, hoverTransition, -0.2f);
             }
 
-            if (!isActive)
+            if (!isDragging)
                 return;
             // Moves the slider.
             float mouseX = (float)InputManager.MousePosX - boundary.X;

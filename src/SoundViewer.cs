@@ -48,8 +48,7 @@ namespace privalia
 
         private void PositionButtons()
         {
-            int startx = 120;
-            int x = startx;
+            int x = 120;
             int y = START_Y;
             buttonText = new Text[buttons.Length];
 
@@ -196,9 +195,9 @@ namespace privalia
             filter = filter.Trim();
             // "  foot  step " becomes the words foot and step; runs of spaces yield no empty
             // entries.
-            string[] everythingAfterFind = filter.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] filterWords = filter.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
-            buttons = GenerateButtons(everythingAfterFind);
+            buttons = GenerateButtons(filterWords);
             selectedIndex = hoverIndex = -1;
             PositionButtons();
 

@@ -35,43 +35,43 @@ namespace privalia {
 		/// </summary>
 		void GenerateButtons(string[] filter) {
 			var tempList = new List<MenuButton>();
-			var temparray = DrawManager.getImagenames;
+			var spriteNames = DrawManager.getImagenames;
 			int posx = 20;
 			int posy = 80;
-			int rowY = 0;
-			for (int i = 0; i < temparray.Length; ++i) {
-				if (Helpers.NameContainsText(filter, temparray[i])) {
-					var spr = DrawManager.GetSpriteData(temparray[i]);
-					int textsize = (int) TextManager.GetStringWidth(temparray[i], Fonts.Default, 19);
-					int spritesize = spr.Width;
+			int rowHeight = 0;
+			for (int i = 0; i < spriteNames.Length; ++i) {
+				if (Helpers.NameContainsText(filter, spriteNames[i])) {
+					var spr = DrawManager.GetSpriteData(spriteNames[i]);
+					int textsize = (int) TextManager.GetStringWidth(spriteNames[i], Fonts.Default, 19);
+					int spritewidth = spr.Width;
 
 					int spriteheight = spr.Height;
 					// Wraps to a new row when the next item would pass the video width. The row
 					// step is the tallest sprite in the previous row plus ROWGAP.
-					if (posx + Math.Max(textsize, spritesize) + COLUMNGAP > Globals.optionsData.videoWidth) {
-						posy += rowY + ROWGAP;
+					if (posx + Math.Max(textsize, spritewidth) + COLUMNGAP > Globals.optionsData.videoWidth) {
+						posy += rowHeight + ROWGAP;
 						posx = LEFTMARGIN;
-						rowY = 0;
+						rowHeight = 0;
 					}
-					if (rowY < spriteheight) {
-						rowY = spriteheight;
+					if (rowHeight < spriteheight) {
+						rowHeight = spriteheight;
 					}
-					// rowY is the tallest sprite height so far in this row, so later buttons in
+					// rowHeight is the tallest sprite height so far in this row, so later buttons in
 					// the row can be taller than earlier ones.
-					var t = new MenuButton(posx, posy, Math.Max(spritesize, textsize), rowY, null);
-					t.SetName(temparray[i]);
-					t.alignment = TextAlign.leftTop;
-					t.parameter1 = spritesize;
-					t.parameter2 = spriteheight;
-					tempList.Add(t);
-					posx += Math.Max(spritesize, textsize) + COLUMNGAP;
+					var button = new MenuButton(posx, posy, Math.Max(spritewidth, textsize), rowHeight, null);
+					button.SetName(spriteNames[i]);
+					button.alignment = TextAlign.leftTop;
+					button.parameter1 = spritewidth;
+					button.parameter2 = spriteheight;
+					tempList.Add(button);
+					posx += Math.Max(spritewidth, textsize) + COLUMNGAP;
 				}
 			}
 			buttons = tempList.ToArray();
 			buttonText = new Text[buttons.Length];
 			for (int i = 0; i < buttons.Length; ++i) {
 				buttonText[i] = new Text(buttons[i].name, TextManager.GetFont(Fonts.Default), 19);
-				buttonText[i].Position = new Vector2f((float) buttons[i].PositionX, buttons[i].PositionY);
+				buttonText[i].Position = new Vector2f(buttons[i].PositionX, buttons[i].PositionY);
 			}
 		}
 
@@ -135,11 +135,10 @@ namespace privalia {
 		}
 
 		void DrawInfo(int index) {
-			var temp = DrawManager.GetSpriteData(buttons[index].name);
-			string s = string.Format("w: {0}  h: {1}\nx: {2} y: {3}", temp.Width, temp.Height, temp.StartX, temp.StartY);
-			Vector2f textpos = new Vector2f(InputManager.MousePosX, InputManager.MousePosY + COLUMNGAP);
+			var sprite = DrawManager.GetSpriteData(buttons[index].name);
+			string s = string.Format("w: {0}  h: {1}\nx: {2} y: {3}", sprite.Width, sprite.Height, sprite.StartX, sprite.StartY);
 
-			infoText.Position = textpos;
+			infoText.Position = new Vector2f(InputManager.MousePosX, InputManager.MousePosY + COLUMNGAP);
 			infoText.DisplayedString = s;
 			DrawManager.Draw(infoText);
 		}

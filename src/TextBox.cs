@@ -132,8 +132,7 @@ public bool allowCarriageReturn;
     private void Backspace()
     {
         if(cursorIndex <= 0) return;
-        int length = finalString.Length;
-        if (length <= 0) return;
+        if (finalString.Length <= 0) return;
         // Remove would throw if cursorIndex ran past the text.
         if (cursorIndex-1 > finalString.Length) return;	
         try
@@ -151,8 +150,7 @@ public bool allowCarriageReturn;
     private void Delete()
     {
         if(cursorIndex >= finalString.Length) return;
-        int length = finalString.Length;
-        if (length <= 0) return;
+        if (finalString.Length <= 0) return;
         try { finalString = finalString.Remove(cursorIndex, 1); }
         catch { };
     }

@@ -38,11 +38,11 @@ namespace privalia
 			
 			const int B_W = 100;
 			const int B_H = 40;
-			const int T = 60;
+			const int B_OFFSET_Y = 60;
 			// Cancel sits 100 left of the centre and OK 100 right of it, and both are 60 below it.
-			MenuButton btnCancel = new MenuButton((int)posCenter.X - 100, (int)posCenter.Y + T, B_W, B_H, OnCancel);
+			MenuButton btnCancel = new MenuButton((int)posCenter.X - 100, (int)posCenter.Y + B_OFFSET_Y, B_W, B_H, OnCancel);
 			btnCancel.SetName("Cancel");
-			MenuButton btnOK = new MenuButton((int)posCenter.X + 100, (int)posCenter.Y + T, B_W, B_H, OnOK);
+			MenuButton btnOK = new MenuButton((int)posCenter.X + 100, (int)posCenter.Y + B_OFFSET_Y, B_W, B_H, OnOK);
 			btnOK.SetName("OK");
 			this.menuButtons = new MenuButton[] {
 				btnCancel,

@@ -25,7 +25,7 @@ public class Titlescreen : Screen
         Vector2f center = new Vector2f(Screenmanager.App.Size.X/2, Screenmanager.App.Size.Y/2 - 50);
         maintitle = new Text("IRON HONX",TextManager.GetFont(Fonts.squib), 190);
         maintitle.Origin = new Vector2f(maintitle.GetLocalBounds().Width/2, maintitle.GetLocalBounds().Height/2);
-        maintitle.Position = new Vector2f(center.X, center.Y);
+        maintitle.Position = center;
         
         teltavel = new Text("TELTAVEL GAMES PRESENTS", TextManager.GetFont(Fonts.Default), 30);
         teltavel.Origin = new Vector2f(teltavel.GetLocalBounds().Width/2, teltavel.GetLocalBounds().Height/2);

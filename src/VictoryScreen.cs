@@ -20,7 +20,7 @@ public class VictoryScreen : Screen {
     Vector2f center = new Vector2f(Screenmanager.App.Size.X/2,Screenmanager.App.Size.Y/2-50);
 		maintitle = new Text("WIN",TextManager.GetFont(Fonts.squib),500);
 		maintitle.Origin = new Vector2f(maintitle.GetLocalBounds().Width/2,maintitle.GetLocalBounds().Height/2);
-		maintitle.Position = new Vector2f(center.X, center.Y);
+		maintitle.Position = center;
 		anykey = new Text("You escaped the dungeon, wizard. Press Enter.",TextManager.GetFont(Fonts.Default),30);
 		anykey.Origin = new Vector2f(anykey.GetLocalBounds().Width/2,anykey.GetLocalBounds().Height/2);
 		anykey.Position = new Vector2f(center.X, center.Y+300);
