@@ -1,4 +1,4 @@
-// One test per job of jobs.md, driven through the game's own screens with real X input.
+// The game played end to end, driven through its own screens with real X input.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -15,12 +15,12 @@ using static privalia.Tests.Game;
 namespace privalia.Tests
 {
     [Collection("game")]
-    public class JobTests
+    public class PlayTests
     {
         static bool White(byte[] c) => c.All(b => b > 240);
 
         [Fact]
-        public void Job01_LoadScreenLoadsInOrderWithSixPipsThenTitle()
+        public void LoadScreenLoadsInOrderWithSixPipsThenTitle()
         {
             // The shared game recorded its own start: the pips of each frame of the load screen.
             Assert.All(LoadPips, pips => Assert.True(pips.SkipWhile(p => p).All(p => !p), "pips turn white from the left"));
@@ -37,7 +37,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job02_CommandLineOverridesSizeModeFramerateSoundAndPosition()
+        public void CommandLineOverridesSizeModeFramerateSoundAndPosition()
         {
             Second(new[] { "-width", "800", "-height", "600", "-fullscreen", "0", "-framerate", "30", "-sound", "0", "-x", "100", "-y", "50" }, sm =>
             {
@@ -52,7 +52,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job03_SettingsFileIsWrittenWhenMissingAndSetsTheWindow()
+        public void SettingsFileIsWrittenWhenMissingAndSetsTheWindow()
         {
             string file = Path.Combine(Settings, "settings.txt");
             File.Delete(file);
@@ -72,7 +72,7 @@ namespace privalia.Tests
         [Theory]
         [InlineData("key")]
         [InlineData("click")]
-        public void Job04_TitleScreenPlaysIntroAndEnterOrClickStartsTheDungeon(string how)
+        public void TitleScreenPlaysIntroAndEnterOrClickStartsTheDungeon(string how)
         {
             QuietSounds();
             Show(new Titlescreen());
@@ -89,7 +89,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job05_DungeonIsDrawnWithLevelHealthAndTheFingers()
+        public void DungeonIsDrawnWithLevelHealthAndTheFingers()
         {
             var u = NewGame();
             Assert.Equal(48, u.GetDungeon.GetTiles.GetLength(0));
@@ -109,7 +109,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job06_ArrowsMoveOntoPassableTilesAndAdvanceTurns()
+        public void ArrowsMoveOntoPassableTilesAndAdvanceTurns()
         {
             var u = NewGame();
             var t = Arena();
@@ -139,7 +139,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job07_WalkingOntoAnItemPicksItUpAndClickingItUsesIt()
+        public void WalkingOntoAnItemPicksItUpAndClickingItUsesIt()
         {
             var u = NewGame();
             Arena();
@@ -162,7 +162,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job08_PawnClosesInAndBurstsIntoGasThatKillsThenEnterRestarts()
+        public void PawnClosesInAndBurstsIntoGasThatKillsThenEnterRestarts()
         {
             var u = NewGame();
             Arena();
@@ -198,7 +198,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job09_StairsDescendToNewLevelsAndLevelTenIsVictory()
+        public void StairsDescendToNewLevelsAndLevelTenIsVictory()
         {
             var u = NewGame();
             Arena();
@@ -228,7 +228,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job10_EscapePausesF5RestartsF10Quits()
+        public void EscapePausesF5RestartsF10Quits()
         {
             var u = NewGame();
             Key("Escape");
@@ -259,7 +259,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job11_CameraPansZoomsTurnsAndResets()
+        public void CameraPansZoomsTurnsAndResets()
         {
             var cam = Field<Camera>(NewGame().GetDungeon, "camera");
             var start = cam.Position;
@@ -296,7 +296,7 @@ namespace privalia.Tests
         [InlineData("Escape", "Blank")]
         [InlineData("F11", "Blank")]
         [InlineData("click", "SoundViewer")]
-        public void Job12_DebugMenuOpensItsToolsAndCloses(string input, string top)
+        public void DebugMenuOpensItsToolsAndCloses(string input, string top)
         {
             Show(new Blank());
             MoveMouse(900, 700);
@@ -309,7 +309,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job13_SoundViewerListsPlaysAndFiltersCues()
+        public void SoundViewerListsPlaysAndFiltersCues()
         {
             Show(new SoundViewer());
             MoveMouse(1000, 10);
@@ -337,7 +337,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job14_SpriteViewerListsHoversScrollsAndFilters()
+        public void SpriteViewerListsHoversScrollsAndFilters()
         {
             var sv = Show(new SpriteViewer());
             MoveMouse(1000, 740);
@@ -361,7 +361,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job15_JoystickViewerShowsEightDisconnectedSlots()
+        public void JoystickViewerShowsEightDisconnectedSlots()
         {
             Show(new JoystickViewer());
             MoveMouse(1010, 5);
@@ -373,7 +373,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job16_DebugConsoleShowsNumberedLinesErrorsInRedAndScrolls()
+        public void DebugConsoleShowsNumberedLinesErrorsInRedAndScrolls()
         {
             Show(new Blank());
             MoveMouse(1010, 5);
@@ -404,7 +404,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job17_FilterBoxEditsTypedText()
+        public void FilterBoxEditsTypedText()
         {
             var sv = Show(new SoundViewer());
             var box = Field<TextBox>(sv, "filterBox");
@@ -439,7 +439,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job18_LosingFocusSilencesSoundsAndRegainingRestoresThem()
+        public void LosingFocusSilencesSoundsAndRegainingRestoresThem()
         {
             Show(new Blank());
             var pool = Field<SFML.Audio.Sound[]>(typeof(AudioManager), "soundArray");
@@ -458,7 +458,7 @@ namespace privalia.Tests
         }
 
         [Fact]
-        public void Job19_CrashIsWrittenToTheFirstFreeFileAndMailedOnYes()
+        public void CrashIsWrittenToTheFirstFreeFileAndMailedOnYes()
         {
             // The game is copied to a folder without base/, so it crashes while loading; its own
             // config is kept, with the mail server moved to this test's port.

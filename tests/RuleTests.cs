@@ -1,4 +1,4 @@
-// The rules the jobs rest on: level generation, paths and sight, the loaders' parsing, text entry
+// The rules the game rests on: level generation, paths and sight, the loaders' parsing, text entry
 // and layout, the screen stack and the components' turns.
 using System;
 using System.Collections;
