@@ -47,7 +47,7 @@ namespace privalia
 
         public void OnClosed(object sender, EventArgs e)
         {
-            ((Window)app).Close();
+            app.Close();
         }
 
         public bool IsTopScreen(Screen screen)
@@ -101,7 +101,7 @@ namespace privalia
         {
             if (!firstInitialization)
             {
-                ((Window)app).Close();
+                app.Close();
             }
             else
             {
@@ -199,23 +199,23 @@ namespace privalia
             //Register events
             Helpers.WriteLog("ScreenManager: setting up events.");
 
-            ((Window)app).SetMouseCursorVisible(false);
-            ((Window)app).Closed += new EventHandler(OnClosed);
-            ((Window)app).LostFocus += new EventHandler(OnLostFocus);
-            ((Window)app).GainedFocus += new EventHandler(OnGainFocus);
-            ((Window)app).SetVerticalSyncEnabled(Globals.optionsData.vSync);
-            ((Window)app).Position = new Vector2i(0, 0);
+            app.SetMouseCursorVisible(false);
+            app.Closed += new EventHandler(OnClosed);
+            app.LostFocus += new EventHandler(OnLostFocus);
+            app.GainedFocus += new EventHandler(OnGainFocus);
+            app.SetVerticalSyncEnabled(Globals.optionsData.vSync);
+            app.Position = new Vector2i(0, 0);
 
             if (Globals.optionsData.framelimit > 0)
-                ((Window)app).SetFramerateLimit((uint)Globals.optionsData.framelimit);
+                app.SetFramerateLimit((uint)Globals.optionsData.framelimit);
 
             // The window was first placed at (0,0), and -1 keeps that coordinate. Example:
             // screenPosX 200 and screenPosY -1 gives (200,0).
             if (Globals.optionsData.screenPosX != -1)
-                ((Window)app).Position = new Vector2i(Globals.optionsData.screenPosX, ((Window)app).Position.Y);
+                app.Position = new Vector2i(Globals.optionsData.screenPosX, app.Position.Y);
 
             if (Globals.optionsData.screenPosY != -1)
-                ((Window)app).Position = new Vector2i(((Window)app).Position.X, Globals.optionsData.screenPosY);
+                app.Position = new Vector2i(app.Position.X, Globals.optionsData.screenPosY);
 
             // A failure loading or applying the icon is only logged and window setup continues.
             try
@@ -224,11 +224,11 @@ namespace privalia
 
                 Image icon = new Image(Helpers.ContentPath(new string[] { "base", "textures" }, "icon.png"));
 
-                ((Window)app).SetIcon(16, 16, icon.Pixels);
+                app.SetIcon(16, 16, icon.Pixels);
             }
             catch { Helpers.WriteLog("ScreenManager: error in setting icon."); }
 
-            ((Window)app).KeyPressed += new EventHandler<KeyEventArgs>(OnKeyPressed);
+            app.KeyPressed += new EventHandler<KeyEventArgs>(OnKeyPressed);
 
             if (!firstInitialization)
             {
@@ -241,7 +241,7 @@ namespace privalia
                 screens[i].PositionMenuItems();
             }
 
-            ((Window)app).SetActive();
+            app.SetActive();
         }
 
         /// <summary>
@@ -347,7 +347,7 @@ namespace privalia
 
         public void Update(int elapsedTime)
         {
-            ((Window)App).DispatchEvents();
+            App.DispatchEvents();
             // A window that its events closed (F10, the close button) has no GL context to draw.
             if (!App.IsOpen) return;
             InputManager.Update(elapsedTime, this);
@@ -446,7 +446,7 @@ namespace privalia
 
             app.PopGLStates();
 
-            ((Window)app).Display();
+            app.Display();
         }
 
         /// <summary>
