@@ -121,7 +121,7 @@ namespace privalia
 
 				for (int i = 0; i < contentFolders.Length; i++)
 				{
-					string s = Helpers.GetAssetFolders(bufferList[nameCount], new string[] { contentFolders[i], FOLDERNAME });
+					string s = Helpers.GetAssetPath(bufferList[nameCount], new string[] { contentFolders[i], FOLDERNAME });
 					s = string.Format("{0}.{1}", s, SOUNDEXTENSION);
 
 					// No break: a later folder overwrites an earlier match, so the last folder

@@ -69,7 +69,7 @@ namespace privalia
                     // load image to get image height and width
                     Texture image;
                     // Paths in textures.txt have no extension; ".tga" is always appended.
-                    string imageFilename = Helpers.GetAssetFolders(path, new string[] { contentFolders[m], TEXTUREFOLDER }) + ".tga";
+                    string imageFilename = Helpers.GetAssetPath(path, new string[] { contentFolders[m], TEXTUREFOLDER }) + ".tga";
                     try
                     {
                         image = new Texture(imageFilename);
@@ -247,12 +247,12 @@ namespace privalia
             return imageArray[index];
         }
 
-        public static string[] getImagenames
+        public static string[] GetSpriteNames
         {
             get
             {
                 List<string> spriteNames = new List<string>();
-                // Returns sprite names, sorted, despite the property name.
+                // Returns sprite names, sorted.
                 for (int i = 0; i < spriteArray.Length; i++)
                 {
                     spriteNames.Add(spriteArray[i].Name);

@@ -298,7 +298,7 @@ namespace privalia
         }
 
         /// <summary> The path of an asset named in a data file, inside the given folders. </summary>
-        public static string GetAssetFolders(string name, string[] folders)
+        public static string GetAssetPath(string name, string[] folders)
         {
             return ContentPath(folders, name);
         }

@@ -35,7 +35,7 @@ namespace privalia {
 		/// </summary>
 		void GenerateButtons(string[] filter) {
 			var tempList = new List<MenuButton>();
-			var spriteNames = DrawManager.getImagenames;
+			var spriteNames = DrawManager.GetSpriteNames;
 			int posx = 20;
 			int posy = 80;
 			int rowHeight = 0;

@@ -57,14 +57,14 @@ namespace privalia
                     for (int containerIndex = 0, loopLength = keyList.Length; containerIndex < loopLength; containerIndex++)
                     {
                         Font asset;
-                        string assetFolders = Helpers.GetAssetFolders(valueList[containerIndex], new string[] { contentFolders[folderIndex], contentFolder });
+                        string assetPath = Helpers.GetAssetPath(valueList[containerIndex], new string[] { contentFolders[folderIndex], contentFolder });
                         try
                         {
-                            asset = new Font(assetFolders);
+                            asset = new Font(assetPath);
                         }
                         catch
                         {
-                            Helpers.WriteLog(string.Format("*** DrawManager: failed to load font: {0}  Key: {1} Value: {2}", assetFolders, keyList[containerIndex], valueList[containerIndex]));
+                            Helpers.WriteLog(string.Format("*** DrawManager: failed to load font: {0}  Key: {1} Value: {2}", assetPath, keyList[containerIndex], valueList[containerIndex]));
                             continue;
                         }
 
@@ -81,7 +81,7 @@ namespace privalia
                             assetDictionary.Add(keyList[containerIndex], index);
                             index++;
 
-                            Helpers.WriteLog(string.Format("Font: loaded {0}", assetFolders));
+                            Helpers.WriteLog(string.Format("Font: loaded {0}", assetPath));
                         }
                     }
                 }

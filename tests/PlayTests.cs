@@ -344,7 +344,7 @@ namespace privalia.Tests
             var f = Frame();
             var rows = f.Bands(0, 40, 1024, 700);
             Assert.True(rows.Count >= 2);
-            Assert.Equal(DrawManager.getImagenames.Length, Field<MenuButton[]>(sv, "buttons").Length);
+            Assert.Equal(DrawManager.GetSpriteNames.Length, Field<MenuButton[]>(sv, "buttons").Length);
             var b = Field<MenuButton[]>(sv, "buttons").First(m => m.name == "stairs");
             int x = b.PositionX + 5, y = b.PositionY + 5;
             int idle = f.Count(x, y + 30, x + 150, y + 75);

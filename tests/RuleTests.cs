@@ -155,7 +155,7 @@ namespace privalia.Tests
             string mod = Mod("textures.txt", "// mod sprites\nstairs other sheet 8 8 16 16\nnewsprite sheet01  1 2\t 3 4\nbroken sheet01 1 2 3\nlost nosuchfile 1 2 3 4\n",
                 "textures/sheet01.tga", null);
             File.Copy("base/textures/sheet01.tga", Path.Combine(mod, "textures", "other sheet.tga"));
-            int count = DrawManager.getImagenames.Length;
+            int count = DrawManager.GetSpriteNames.Length;
             try
             {
                 DrawManager.LoadAssets(new[] { "base", mod });
@@ -165,7 +165,7 @@ namespace privalia.Tests
                 Assert.Equal(new IntRect(1, 2, 3, 4), DrawManager.GetSpriteTextureRect("newsprite"));
                 Assert.Null(DrawManager.GetSpriteData("broken"));
                 Assert.Null(DrawManager.GetSpriteData("lost"));
-                Assert.Equal(count + 1, DrawManager.getImagenames.Length);
+                Assert.Equal(count + 1, DrawManager.GetSpriteNames.Length);
             }
             finally { DrawManager.LoadAssets(new[] { "base" }); }
         }
