@@ -58,11 +58,6 @@ public class CheckboxButton : MenuButton
     public override void Draw(Vector2f offset)
     {
     
-        if(checkTransition > 0)
-        {
-            float flowerScale = Helpers.PopLerp(0, 1.4f, 1, checkTransition);
-            float flowerRotation = Helpers.Lerp(0.5f, 0, checkTransition);
-        }
         DrawLabel(offset);
     }
 }

@@ -54,7 +54,7 @@ namespace privalia
                 numberText.Position = new Vector2f(5, yAdd + LINEHEIGHT);
                 textNumbers.Add(numberText);
 
-                Text curMessage = new Text(Globals.debugMessages[i], TextManager.GetFont(Fonts.Default), 19u); ;
+                Text curMessage = new Text(Globals.debugMessages[i], TextManager.GetFont(Fonts.Default), 19u);
                 curMessage.Color = curColor;
 
                 curMessage.Position = new Vector2f(MSG_MARGIN, yAdd + LINEHEIGHT);
@@ -139,10 +139,6 @@ namespace privalia
 
         public override void Draw2D(int elapsedTime)
         {
-            Vector2f selPos = new Vector2f(20, LINEHEIGHT);
-
-            int w = (int)Globals.screenManager.App.Size.X;
-
             for (int i = 0; i < messages.Count; i++)
             {
                 DrawManager.Draw(messages[i]);

@@ -53,8 +53,6 @@ namespace privalia
             //Base game assets are always loaded, at the moment.
             Globals.contentFolders = new string[1] { "base" };
 
-            Helpers.GetScreenCenter();
-
             blankTexture = new Texture(Helpers.ContentPath(new string[] { "base", "textures" }, "blank.png"));
 
             //Start building several '|' bars in a row.

@@ -213,17 +213,6 @@ namespace privalia
         public override void Draw2D(int elapsedTime)
         {
 			DrawManager.DrawFill(Helpers.Lerp(new Color(0, 0, 0, 0), new Color(0, 0, 0, 64), Transition), 1f);
-			Vector2f pos = Helpers.GetScreenCenter();
-
-			// move our screen up Height out of the screen.
-			Vector2f p = new Vector2f();
-			// Slides the box in from above the screen as Transition goes from 0 to 1; the result
-			// is not passed to any draw call.
-			p.Y += Helpers.PopLerp(-pos.Y - windowHeight / 2, MARGIN, 0, Transition);
-			pos = pos + p;
-			pos.X += dragOffsetX;
-			pos.Y += dragOffsetY;
-
 			DrawManager.Draw(bgBox);
 			DrawManager.Draw(stringText);
 			DrawManager.Draw(stringTitle);

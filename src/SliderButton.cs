@@ -90,7 +90,6 @@ namespace privalia
                 if (chimeTimer <= 0)
                 {
                     chimeTimer = 0.1f;
-                    float chimeSpeed = Helpers.Lerp(0.75f, 1.5f, sliderTransition);
                 }
                 this.lastSliderTransition = sliderTransition;
             
@@ -112,11 +111,6 @@ namespace privalia
 
         public override void Draw(Vector2f offset)
         {
-            Rectangle boundary = GetSliderBoundary();
-            int minX = boundary.X;
-            int maxX = boundary.X + boundary.Width;
-            int sliderPosition = (int)Helpers.Lerp(minX, maxX, sliderTransition);
-
             DrawLabel(offset);
         }
     }

@@ -105,8 +105,6 @@ namespace privalia
 			SFML.System.Vector2f posCenter = Helpers.GetScreenCenter();
 			int WIDTH = 640;
 			int HEIGHT = 200;
-			int BUTTONSWIDTH = WIDTH - 120;
-			int BUTTONSHEIGHT = 50;
 			
 			//transition offset
 			float LERPTIME = 1024 - (posCenter.Y - (HEIGHT / 2));
@@ -119,10 +117,6 @@ namespace privalia
 			//get textbox position
 			SFML.System.Vector2f posTextBox = posCenter + new SFML.System.Vector2f(-WIDTH / 2, -HEIGHT / 2);
 			
-			//get button positions
-			SFML.System.Vector2f posButtons = posCenter + new SFML.System.Vector2f(-BUTTONSWIDTH / 2, -BUTTONSHEIGHT / 2) + transitionOffset;
-			posButtons.Y = posButtons.Y - 5;	//offset from the top
-			
 			//draw textbox
 			this.textBox.Draw(elapsedTime, transitionOffset, this.Transition);
 			
@@ -132,8 +126,6 @@ namespace privalia
 			
 			//draw buttons
 			for (int i = 0; i < this.menuButtons.Length; i++) {
-				SFML.System.Vector2f posButton = new SFML.System.Vector2f(this.menuButtons[i].PositionX, this.menuButtons[i].PositionY);
-				posButton += transitionOffset;
 				// Each button is drawn with the same offset, so it slides together with the rest
 				// of the popup.
 				this.menuButtons[i].Draw(transitionOffset);
