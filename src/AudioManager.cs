@@ -329,7 +329,7 @@ namespace privalia
 					soundArray[i].RelativeToListener = true;
 					soundArray[i].Play();
                     // Volume is set after Play but in the same call, so it applies from the start.
-                    soundArray[i].Volume = (float)(Globals.optionsData.soundVolume * SystemVolumeModifier);
+                    soundArray[i].Volume = Globals.optionsData.soundVolume * SystemVolumeModifier;
                     soundArray[i].Pitch = pitch;
                     return;
                 }

@@ -354,10 +354,10 @@ namespace privalia
             GL.GetDouble(GetPName.ProjectionMatrix, projection);
             GL.GetInteger(GetPName.Viewport, viewport);
 
-            float winX = (float)mouseX;
+            float winX = mouseX;
             // GL window origin is bottom-left and mouse origin is top-left, so Y is flipped: a 600
             // pixel high viewport maps mouse Y 100 to 500.
-            float winY = (float)viewport[3] - (float)mouseY;
+            float winY = viewport[3] - mouseY;
             float winZ = 0;     // base level
 
             OpenTK.Vector3 pos;
@@ -374,7 +374,7 @@ namespace privalia
             GL.GetDouble(GetPName.ModelviewMatrix, modelview);  // Modelview Matrix
             GL.GetDouble(GetPName.ProjectionMatrix, projection);// Projection Matrix
 
-            OpenTK.Vector3 mouse3 = new OpenTK.Vector3((float)mouse.X, (float)(viewport[3] - mouse.Y), 0.0f);
+            OpenTK.Vector3 mouse3 = new OpenTK.Vector3(mouse.X, viewport[3] - mouse.Y, 0.0f);
 
             float zPos = mouse3.Z;
             // Reads the depth buffer under the cursor so the unprojected point lies on the drawn
@@ -484,10 +484,10 @@ namespace privalia
         /// </summary>
         public void SetOGLData(float imageWidth, float imageHeight)
         {
-            OglX1 = (float)startX / imageWidth;
-            OglX2 = (float)(startX + width) / imageWidth;
-            OglY1 = (float)startY / imageHeight;
-            OglY2 = (float)(startY + height) / imageHeight;
+            OglX1 = startX / imageWidth;
+            OglX2 = (startX + width) / imageWidth;
+            OglY1 = startY / imageHeight;
+            OglY2 = (startY + height) / imageHeight;
         }
     }
 }

@@ -352,7 +352,7 @@ namespace privalia
             if (!App.IsOpen) return;
             InputManager.Update(elapsedTime, this);
             // elapsedTime is in milliseconds and worldTimer in seconds; a 16 ms frame adds 0.016.
-            Globals.worldTimer += (float)elapsedTime * 0.001f;
+            Globals.worldTimer += elapsedTime * 0.001f;
 
             // Input goes only to the top screen, only once its Transition has reached 1 and only
             // while the window has focus. Screens beneath still update but read no input.

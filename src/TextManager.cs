@@ -127,7 +127,7 @@ namespace privalia
 
             // Truncates toward zero to whole pixels so the text lands on pixel boundaries. A width
             // of 101 gives a center X of 50.5, which becomes 50.
-            return new Vector2f((float)((int)offset.X), (float)((int)offset.Y));
+            return new Vector2f((int)offset.X, (int)offset.Y);
         }
 
 
@@ -156,7 +156,7 @@ namespace privalia
         public static string StringWrap(Text rawtext, int _width, Fonts fontname)
         {
             string rawString = rawtext.DisplayedString;
-            float size = (float)rawtext.CharacterSize;
+            float size = rawtext.CharacterSize;
             if (rawString == null) { return null; }
             string[] splittedStrings = rawString.Split(new char[] { '\n' });
             string finalString = string.Empty;
