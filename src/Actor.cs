@@ -124,14 +124,14 @@ namespace privalia
             // position, and that tile becomes the new destination.
             if (!PathFinder.tiles[destTileX, destTileY].GetPassable)
             {
-                Vector2i closetPassableTile;
-                bool hasClosestTile = PathFinder.GetClosestUnblockedTileToPosition((int)position.X, (int)position.Y, out closetPassableTile);
+                Vector2i closestPassableTile;
+                bool hasClosestTile = PathFinder.GetClosestUnblockedTileToPosition((int)position.X, (int)position.Y, out closestPassableTile);
                 if (!hasClosestTile)
                     return false;
-                position.X = closetPassableTile.X * Globals.TILESIZE;
-                position.Y = closetPassableTile.Y * Globals.TILESIZE;
-                destTileX = closetPassableTile.X;
-                destTileY = closetPassableTile.Y;
+                position.X = closestPassableTile.X * Globals.TILESIZE;
+                position.Y = closestPassableTile.Y * Globals.TILESIZE;
+                destTileX = closestPassableTile.X;
+                destTileY = closestPassableTile.Y;
             }
 
             bool curTilePassable = PathFinder.tiles[GetGridPosition.X, GetGridPosition.Y].GetPassable;
@@ -159,12 +159,12 @@ namespace privalia
                         finalPosition.X, finalPosition.Y);
                     Console.WriteLine(message);
                     Console.WriteLine("passable? {0}", PathFinder.tiles[GetGridPosition.X, GetGridPosition.Y].GetPassable);
-                    Vector2i closetPassableTile;
+                    Vector2i closestPassableTile;
                     // When no path is found and the actor stands on a blocked tile, it is moved to
                     // the nearest passable tile so that later searches can start from it.
-                    if (!PathFinder.tiles[GetGridPosition.X, GetGridPosition.Y].GetPassable && PathFinder.GetClosestUnblockedTileToPosition((int)position.X, (int)position.Y, out closetPassableTile))
+                    if (!PathFinder.tiles[GetGridPosition.X, GetGridPosition.Y].GetPassable && PathFinder.GetClosestUnblockedTileToPosition((int)position.X, (int)position.Y, out closestPassableTile))
                     {
-                        SetPosition(closetPassableTile); 
+                        SetPosition(closestPassableTile); 
                     }
                     return false;
                 }

@@ -50,7 +50,7 @@ namespace privalia
         /// Eased moves and turns both use this duration, and MoveTransition sets it to 1000 on
         /// every call.
         /// </summary>
-        private int ZOOM_TIME = 150;
+        private int zoomTime = 150;
         const float CAMSPEED = 0.4f;
 
         Vector2i centerPoint;
@@ -147,7 +147,7 @@ namespace privalia
                 endPosition.Z = -ZOOM_CLOSEST;
             }
 
-            ZOOM_TIME = 1000;
+            zoomTime = 1000;
         }
         public void AngleTransition(float x, float y, float z)
         {
@@ -185,7 +185,7 @@ namespace privalia
         {
             if (positionTransition < 1)
             {
-                positionTransition = Helpers.Transition(elapsedTime, positionTransition, ZOOM_TIME);
+                positionTransition = Helpers.Transition(elapsedTime, positionTransition, zoomTime);
                 this.position.X = Helpers.Lerp(startPosition.X, endPosition.X, positionTransition);
                 this.position.Y = Helpers.Lerp(startPosition.Y, endPosition.Y, positionTransition);
                 this.position.Z = Helpers.Lerp(startPosition.Z, endPosition.Z, positionTransition);
@@ -193,7 +193,7 @@ namespace privalia
 
             if (angleTransition < 1)
             {
-                angleTransition = Helpers.Transition(elapsedTime, angleTransition, ZOOM_TIME);
+                angleTransition = Helpers.Transition(elapsedTime, angleTransition, zoomTime);
 
                 angle.X = Helpers.Lerp(startAngle.X, endAngle.X, angleTransition);
                 angle.Y = Helpers.Lerp(startAngle.Y, endAngle.Y, angleTransition);
@@ -260,9 +260,7 @@ namespace privalia
             if (fwd != 0)
             {
                 float angled = angle.Z;
-                float angle2 = angle.X;
                 angled = angled / 180 * (float)Math.PI;
-                angle2 = angle2 / 180 * (float)Math.PI;
                 // Forward follows the yaw: sine feeds X and cosine feeds Y, so a yaw of 0 moves
                 // only along Y.
                 position.X += (float)Math.Sin(angled) * fwd * elapsedTime;
@@ -286,9 +284,7 @@ namespace privalia
                 // Adding 90 degrees to the yaw gives the sideways direction, perpendicular to
                 // forward.
                 float angled = (angle.Z + 90);
-                float angle2 = angle.X;
                 angled = angled / 180 * (float)Math.PI;
-                angle2 = angle2 / 180 * (float)Math.PI;
                 position.X += (float)Math.Sin(angled) * dx * elapsedTime;
                 position.Y += (float)Math.Cos(angled) * dx * elapsedTime;
             }

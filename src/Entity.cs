@@ -117,7 +117,7 @@ namespace privalia
         {
             active = true;
             position = pos;
-            size = 16f;
+            size = Globals.TILESIZE;
             components = new List<Component>();
         }
 

@@ -57,16 +57,16 @@ namespace privalia
                 pathLength.Add(PathFinder.FindPathCost(GetGridPosition.X, GetGridPosition.Y, candidatesPre[i].X, candidatesPre[i].Y, true));
             }
 
-            Vector2i[] cP = candidatesPre.ToArray();
-            int[] cPL = pathLength.ToArray();
+            Vector2i[] candidateTiles = candidatesPre.ToArray();
+            int[] pathCosts = pathLength.ToArray();
 
             //sort from longest to smallest
-            Array.Sort(cPL, cP);
-            Array.Reverse(cP);
+            Array.Sort(pathCosts, candidateTiles);
+            Array.Reverse(candidateTiles);
 
             candidates = new List<Vector2i>();
-            for (int i = 0; i < cP.Length; i++)
-                candidates.Add(cP[i]);
+            for (int i = 0; i < candidateTiles.Length; i++)
+                candidates.Add(candidateTiles[i]);
 
 
             //spawn some clouds

@@ -246,8 +246,8 @@ namespace privalia {
 			return false;
 		}
 
-		public static bool GetJoyButtonHeld(ControlType joyIndex, int iKey) {
-			return joyButtonState[GetJoyIndex(joyIndex)][iKey];
+		public static bool GetJoyButtonHeld(ControlType joyIndex, int button) {
+			return joyButtonState[GetJoyIndex(joyIndex)][button];
 		}
 
 		public static Vector2f GetJoyPosition(ControlType joyIndex) {

@@ -264,13 +264,13 @@ namespace privalia
         }
 
         ///<summary>Removes a screen by its Type.</summary>
-        public void RemoveScreen(Type screen)
+        public void RemoveScreen(Type screenType)
         {
             // Only calls KillScreen on every screen of that exact type; the list entry stays until
             // Update's sweep removes it.
             for (int i = 0; i < screens.Count; i++)
             {
-                if (screens[i].GetType() == screen)
+                if (screens[i].GetType() == screenType)
                 {
                     screens[i].KillScreen();
                 }
