@@ -162,8 +162,8 @@ namespace privalia
         /// <summary>
         /// This function will use A* to find the shortest path between two points.
         /// </summary>
-        /// <param name="startPosition">Start point of the search.</param>
-        /// <param name="endPosition">End point of the search.</param>
+        /// <param name="start">Start point of the search.</param>
+        /// <param name="end">End point of the search.</param>
         static BreadCrumb FindPathReversed(int worldWidth, int worldHeight, Vector2i start, Vector2i end, bool useDiagonals, TerrainTile[,] tiles, out int pathCost)
         {
             // The heap orders crumbs by cost, which includes the squared distance to the goal.
@@ -250,7 +250,7 @@ namespace privalia
         /// <param name="startX"></param>
         /// <param name="startY"></param>
         /// <param name="endX"></param>
-        /// <param name="endy"></param>
+        /// <param name="endY"></param>
         /// <returns></returns>
         public static bool PathClear(int startX, int startY, int endX, int endY)
         {
